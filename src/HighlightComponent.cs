@@ -1,0 +1,25 @@
+using UnityEngine;
+using VLabInteractiveAbility;
+using VLabGeneralAbility;
+
+/// <summary>
+/// Sets the first child mesh's colour: yellow on, white off.
+/// </summary>
+[ActorComponentAttribute]
+class HighlightComponent : MonoBehaviour
+{
+    public void Highlight(bool flag)
+    {
+        Debug.Log("Highlight " + flag);
+        // Throws if no child has a MeshRenderer; the material access gives a per-object copy.
+        MeshRenderer meshRender = GetComponentInChildren<MeshRenderer>();
+        if (flag)
+        {
+            meshRender.material.color = Color.yellow;
+        }
+        else
+        {
+            meshRender.material.color = Color.white;
+        }
+    }
+}

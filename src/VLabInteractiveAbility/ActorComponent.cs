@@ -1,0 +1,97 @@
+using VLabInteractiveAbility.ActorSystem;
+using UnityEngine;
+
+namespace VLabInteractiveAbility {
+    /// <summary>
+    /// Bridges a GameObject to its actor; Init must run before Update, OnDestroy or OnDrawGizmos,
+    /// all of which use _actor.
+    /// </summary>
+    public class ActorComponent : MonoBehaviour {
+
+        private IActor _actor;
+
+        public IActor actor {
+            get {
+                return _actor;
+            }
+        }
+
+        void Awake() {
+        }
+
+        void Update() {
+            actor.OnUpdate(Time.deltaTime);
+        }
+
+        void FixedUpdate() {
+        }
+
+        void OnDestroy() {
+            _actor.RemoveAllState();
+        }
+
+        void OnDrawGizmos() {
+            _actor.EmitStateEvent("OnDrawGizmos", null);
+        }
+
+        public void Init() {
+            _actor = new Actor(gameObject);
+
+            _actor.RegisterEvent(ActorEvent.CLEAR_ALL_STATUS, msg => {
+                _actor.RemoveAllState();
+            });
+
+            _actor.RegisterEvent(ActorEvent.FORBID_DETECT_EVENT, msg => {
+                OnForbidStateEvent(msg);
+            });
+
+            _actor.RegisterEvent(ActorEvent.FORBID_DETECTED_EVENT, msg => {
+                OnForbidedStateEvent(msg);
+            });
+
+        }
+
+        private void OnForbidStateEvent(object b)
+        {
+            if (b is bool)
+            {
+                if ((bool)b)
+                {
+                    // Ensures at most one ForbidDetectState; payloads that are not bool are
+                    // ignored.
+                    if (!_actor.HasState<ForbidDetectState>())
+                    {
+                        _actor.AddState<ForbidDetectState>();
+                    }
+                }
+                else
+                {
+                    _actor.RemoveState<ForbidDetectState>();
+                }
+            }
+        }
+
+        private void OnForbidedStateEvent(object b)
+        {
+            if (b is bool)
+            {
+                if ((bool)b)
+                {
+                    if (!_actor.HasState<ForbidDetectedState>())
+                    {
+                        _actor.AddState<ForbidDetectedState>();
+                    }
+                }
+                else
+                {
+                    _actor.RemoveState<ForbidDetectedState>();
+                }
+            }
+        }
+
+        public bool AddChild(string path, string type = "") {
+            // Always fails and does nothing with the path.
+            return false;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using VLabGeneralAbility;
+
+namespace VLabInteractiveAbility.ActorSystem
+{
+    /// <summary>
+    /// Carries no behaviour. Only its presence on an actor is meaningful.
+    /// </summary>
+    public class ForbidDetectedState:State
+    {
+    }
+}

@@ -1,0 +1,41 @@
+using LitJson;
+using LabFramework;
+using SRF;
+using UnityEngine;
+
+namespace VLabInteractiveAbility.ActorSystem
+{
+	/// <summary>
+	/// 被切状态,切不到
+	/// </summary>
+	public class SlicedState : State
+	{
+		private IActor target;
+		private IState link;
+		/// <summary>
+		/// Reports the slicer's UUID as out data when added and again when removed. Removing it
+		/// also removes the linked slice state on the slicer.
+		/// </summary>
+		public override void OnAdd (Context context,out object data)
+		{
+			base.OnAdd (context);
+			this.target = context.creator;
+			this.link = context.link;
+			object targetUUID = target.GetAttr (ActorAttr.LUA_OBJECT_UUID);
+			data = targetUUID;
+		}
+
+
+		public override void OnRemove (Context context,out object data)
+		{
+			base.OnRemove (context);
+
+			if (this.link != null) {
+				this.link.RemoveSelf();
+			}
+
+			object targetUUID = target.GetAttr (ActorAttr.LUA_OBJECT_UUID);
+			data = targetUUID;
+		}
+	}
+}

@@ -1,0 +1,24 @@
+using UnityEngine;
+
+namespace VLabInteractiveAbility.ActorSystem
+{
+    public class TagCombineHelper
+    {
+        /// <summary>
+        /// Prefixes the collider path with the object id, for example "12-Cap/Collider". A null id
+        /// returns the path unchanged.
+        /// </summary>
+        public static string CombineColliderPath(object luaObjID, string colliderPath)
+        {
+
+            if( luaObjID == null)
+            {
+                return colliderPath;
+            }
+
+            string result = string.Format("{0}-{1}", luaObjID.ToString(), colliderPath);
+            return result;
+        }
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace VLabInteractiveAbility
+{
+    public struct InteractStirData
+    {
+        public bool stir;
+    }
+}

@@ -1,0 +1,40 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace VLabInteractiveAbility
+{
+	public class StirManager
+	{
+		private Dictionary<string, bool> _stirMap = new Dictionary<string, bool>();
+
+		/// <summary>
+		/// Only the first flag per owner is kept; later calls for the same owner are ignored. An
+		/// empty owner id is skipped, and a null id throws.
+		/// </summary>
+		public void AddStir(InteractStirData stir, string _ownerId)
+		{
+			if (_ownerId.Equals(""))
+				return;
+
+			string ownerId = _ownerId;
+			if (!_stirMap.ContainsKey(ownerId))
+			{
+				_stirMap[ownerId] = stir.stir;
+				Debug.Log("StirManager AddStir, ownerId = " + ownerId);
+			}
+		}
+
+		/// <summary>
+		/// Unknown owners read as false.
+		/// </summary>
+		public bool GetStirValue(string actorType1)
+		{
+			bool value;
+			if (_stirMap.TryGetValue(actorType1, out value))
+			{
+				return value;
+			}
+			return false;
+		}
+	}
+}
