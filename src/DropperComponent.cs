@@ -1,18 +1,16 @@
 using System.Collections;
 using System.Collections.Generic;
-using TMG.ASE.Reaction_Engine;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.UI;
 using DG.Tweening;
 using VLabInteractiveAbility;
 using VLabGeneralAbility;
 using ASEVLabChemistryContainer;
 using VLabInteractiveAbility.ActorSystem;
 using LiquidVolumeFX;
+using LitJson;
 using SRInputPerformanceLib;
 using SRInputInteractiveLib;
-using VLabGeneralAbility.BasicBusiness.Container;
 
 /// <summary>
 /// Drives a dropper: it pairs with a target dropper, drips liquid into the target's container while

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System;
 using LiquidVolumeFX;
 using UnityEngine.Events;
-using NEPHILE.GameData;
 using ASEVLabChemistryContainer;
 using Nd.Vlab.ChemistryContainer.Interface;
-using VLabFramework;
 
 namespace VLabGeneralAbility
 {
@@ -306,7 +304,7 @@ namespace VLabGeneralAbility
         /// <summary>
         /// Types other than Mouth and Bottom do nothing; open status is not checked for solids.
         /// </summary>
-        public void TryTransSolid(Container target, double amount, int type)
+        public void TryTransSolid(Container target, double amount = 10, int type = (int)SolidTransType.Mouth)
         {
             string targetId = GetChemistryContainerId();
             string targetId2 = target.GetChemistryContainerId();
@@ -323,6 +321,11 @@ namespace VLabGeneralAbility
             {
                 GetChemistryContainer()?.TransDrugByType("Mouth",targetId2, "Bottom", amount, 1);
             }
+        }
+
+        public void TryTransSolid(Container target, double amount, Util.CurveType type)
+        {
+            TryTransSolid(target, amount, (int)type);
         }
 
         /// <summary>

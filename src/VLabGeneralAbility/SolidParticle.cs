@@ -6,7 +6,6 @@ using RalvoRo.ChemistryEngine.Interface;
 using System.Collections.Generic;
 using ASEVLabChemistryContainer;
 using UnityEngine.Events; 
-using UnityEngine.UI; 
 namespace VLabGeneralAbility
 {
     /// <summary>

@@ -89,9 +89,22 @@ namespace VLabInteractiveAbility {
             }
         }
 
+        /// <summary>
+        /// Adds an interaction point of the given type on the child at path and registers it
+        /// with the actor; false when no such child exists.
+        /// </summary>
         public bool AddChild(string path, string type = "") {
-            // Always fails and does nothing with the path.
-            return false;
+            Transform child = transform.Find(path);
+            if (!child) {
+                return false;
+            }
+            ActorPoint actorPoint = child.gameObject.AddComponent<ActorPoint>();
+            actorPoint.actor = _actor;
+            actorPoint.type = type;
+            actorPoint.maxJointCount = 1;
+            actorPoint.isRoot = child == transform;
+            _actor.AddActorChild(actorPoint);
+            return true;
         }
     }
 }

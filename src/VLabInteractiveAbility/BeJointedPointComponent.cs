@@ -3,7 +3,6 @@ using UnityEngine.EventSystems;
 using UnityEngine;
 using VLabGeneralAbility;
 using System;
-using SRInputEventSystemLib.Utility;
 using SRInputPerformanceLib;
 using SRInputInteractiveLib;
 using VLabInteractiveAbility.ActorSystem;
@@ -835,7 +834,7 @@ namespace VLabInteractiveAbility
             {
                 // Rotation is set relative to the parent's follow transform, so the joined object
                 // turns with that frame instead of taking a world rotation.
-                Quaternion result = followTransform.rotation * adjustRotation;
+                Quaternion result = followTransform.rotation * (Quaternion)adjustRotation;
                 adjustTrans.rotation = result;
             }
         }

@@ -7,7 +7,6 @@ namespace VLabInteractiveAbility {
         ActorComponent _actorCom;
         void Awake() {
             _actorCom = gameObject.GetComponent<ActorComponent>();
-            // AddChild never registers anything, so only the tag takes effect.
             _actorCom.AddChild("ClampHangupPlace");
             _actorCom.actor.AddTag(ActorTag.CLAMPED_HANGUP_PLACE);
         }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Autofac;
-using SimplePoolUtil;
 using UnityEngine;
 using VLabGeneralAbility;
 

@@ -7,7 +7,7 @@ using RalvoRo;
 
 namespace VLabInteractiveAbility
 {
-    public class SimplePool<T> : AbsSimplePool, ISimplePool<T> where T : UnityEngine.Object
+    public partial class SimplePool<T> : AbsSimplePool, ISimplePool<T> where T : UnityEngine.Object
     {
         Transform poolTrans;
         private string poolName;

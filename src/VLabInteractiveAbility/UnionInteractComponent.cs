@@ -1,4 +1,3 @@
-using LabFramework.AssetRes;
 using LitJson;
 using SRInputInteractiveLib;
 using SRInputPerformanceLib;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using LitJson;
+using HighlightingSystem;
 using RalvoRo.LabFramework;
 using UnityEngine;
 using VLabGeneralAbility;

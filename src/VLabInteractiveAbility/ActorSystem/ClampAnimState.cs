@@ -1,6 +1,4 @@
 using LitJson;
-using LabFramework;
-using SRF;
 using UnityEngine;
 using VLabGeneralAbility;
 using SRInputPerformanceLib;

@@ -2,7 +2,6 @@ using Autofac;
 using LitJson;
 using System;
 using UnityEngine;
-using Tomato;
 
 namespace VLabInteractiveAbility.ActorSystem
 {

@@ -1,3 +1,4 @@
+using Autofac;
 using NDVLab.LabFramework;
 using System;
 using System.Collections.Generic;

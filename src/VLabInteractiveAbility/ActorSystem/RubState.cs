@@ -1,6 +1,4 @@
 using LitJson;
-using LabFramework;
-using SRF;
 using UnityEngine;
 using VLabGeneralAbility;
 using DG.Tweening;
@@ -117,7 +115,7 @@ namespace VLabInteractiveAbility.ActorSystem
 			//计算出摩擦需要执行的次数
 			int counts = (int)(double)rub_rounds;
 
-			object rubSwitch = owner.GetAttr(SRF.ActorAttr.RUB_SWITCH);
+			object rubSwitch = owner.GetAttr(ActorAttr.RUB_SWITCH);
 			if(null!=rubSwitch){
 				if(false==((bool)rubSwitch)){
 					target.RemoveState ("RubedState");

@@ -1,9 +1,6 @@
-using KEngine.AssetBundles;
-using Maths;
 using UnityEngine;
 using VLabGeneralAbility;
 using ASEVLabChemistryContainer;
-using VLabGeneralAbility.ChemicalMaterial;
 
 namespace VLabInteractiveAbility.ActorSystem
 {

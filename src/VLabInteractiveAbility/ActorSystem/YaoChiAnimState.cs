@@ -1,6 +1,5 @@
 using VLabGeneralAbility;
 using UnityEngine;
-using LabFramework;
 using DG.Tweening;
 using static VLabGeneralAbility.Util;
 
@@ -36,7 +35,7 @@ namespace VLabInteractiveAbility.ActorSystem
         //检查输入对象
         private int InputType = 0;
         //初始化
-        public override void OnAdd(LabFramework.Context context)
+        public override void OnAdd(Context context)
         {
             base.OnAdd(context);
             // select is the container being scooped from or poured into, creator is the actor
@@ -396,7 +395,7 @@ namespace VLabInteractiveAbility.ActorSystem
         }
 
         //销毁
-        public override void OnRemove(LabFramework.Context context)
+        public override void OnRemove(Context context)
         {
             base.OnRemove(context);
         }
@@ -404,7 +403,7 @@ namespace VLabInteractiveAbility.ActorSystem
         //动作执行到容器回调
         public void OnStepComplete()
         {
-            var luaObjID = hitActor.GetAttr(LabFramework.ActorAttr.LUA_OBJECT_UUID);
+            var luaObjID = hitActor.GetAttr(ActorAttr.LUA_OBJECT_UUID);
             _actor.EmitEvent(ActorEvent.REACHBOTTOM, luaObjID);
 
             var yaochiUIData = owner.GetComponent<SpoonCtrl>();
@@ -455,8 +454,8 @@ namespace VLabInteractiveAbility.ActorSystem
         //动作完成回调
         public void OnComplete()
         {
-            var selfLuaObjID = _actor.GetAttr(LabFramework.ActorAttr.LUA_OBJECT_UUID);
-            var luaObjID = hitActor.GetAttr(LabFramework.ActorAttr.LUA_OBJECT_UUID);
+            var selfLuaObjID = _actor.GetAttr(ActorAttr.LUA_OBJECT_UUID);
+            var luaObjID = hitActor.GetAttr(ActorAttr.LUA_OBJECT_UUID);
             //取料
             if (_actor.HasState("ScoopUpState"))
             {

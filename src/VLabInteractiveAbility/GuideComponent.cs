@@ -1,0 +1,36 @@
+using UnityEngine;
+
+namespace VLabInteractiveAbility
+{
+    /// <summary>
+    /// A guide marker taken from the joint guide point pool.
+    /// </summary>
+    public class GuideComponent : MonoBehaviour
+    {
+        /// <summary>
+        /// Returns null when the pool cannot make a marker.
+        /// </summary>
+        public static GuideComponent Create(Transform parent)
+        {
+            GameObject go = JointPointManager.Instance.GuidePointPool.Get(parent);
+            if (go == null)
+            {
+                return null;
+            }
+            // A marker hidden by its last user is shown again.
+            go.SetActive(true);
+            return go.GetOrAddComponent<GuideComponent>();
+        }
+
+        /// <summary>
+        /// Puts the marker back into the pool.
+        /// </summary>
+        public static void Destroy(GuideComponent guide)
+        {
+            if (guide)
+            {
+                JointPointManager.Instance.GuidePointPool.Recycle(guide.gameObject);
+            }
+        }
+    }
+}
