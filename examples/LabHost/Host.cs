@@ -10,6 +10,9 @@ using System.Reflection;
 using Autofac;
 using LitJson;
 using RalvoRo.LabFramework;
+using ASEVLabChemistryContainer;
+using SRInputInteractiveLib;
+using SRInputPerformanceLib;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using VLabGeneralAbility;
@@ -87,6 +90,28 @@ namespace LabHost
                     var evt = w[2];
                     Actor(name).RegisterEvent(evt, p => _out.WriteLine($"{name} emits {evt} {Text(p)}"));
                     break;
+                case "drug": Drug(w); break;
+                case "open":
+                    Find(w[1]).GetComponent<Container>().SetOpenStatus(w[2] == "true");
+                    _out.WriteLine($"open {w[1]} {w[2]}");
+                    break;
+                case "move": Move(w); break;
+                case "press": Pointer(w[1], ExecuteEvents.pointerDownHandler); break;
+                case "release": Pointer(w[1], ExecuteEvents.pointerUpHandler); break;
+                case "key":
+                    if (Enum.TryParse<KeyCode>(w[1], out var code)) Input.SetKey(code, w[2] == "down");
+                    else SRPerformanceFacade.KeyClick(w[1], w[2] == "down");
+                    _out.WriteLine($"key {w[1]} {w[2]}");
+                    break;
+                case "call": Call(w, line); break;
+                case "platform":
+                    Application.platform = Enum.Parse<RuntimePlatform>(w[1]);
+                    _out.WriteLine($"platform {w[1]}");
+                    break;
+                case "mic":
+                    Microphone.SetVolume(Num(w[1]));
+                    _out.WriteLine($"mic {w[1]}");
+                    break;
                 case "wait": EngineLoop.Run(Num(w[1])); break;
                 case "show": Show(w[1]); break;
                 default: _out.WriteLine($"unknown command: {w[0]}"); break;
@@ -151,6 +176,50 @@ namespace LabHost
             _out.WriteLine($"drag {w[1]} {w[2]}: at {go.transform.position}");
         }
 
+        // A reagent into the object's chemistry container (made on first use).
+        private void Drug(string[] w)
+        {
+            var go = Find(w[1]);
+            var chem = go.GetComponent<ChemistryContainerComponent>() ?? go.AddComponent<ChemistryContainerComponent>();
+            var kind = w[4] == "solid" ? 1 : w[4] == "liquid" ? 2 : 3;
+            _out.WriteLine($"drug {w[1]} {w[2]} {w[3]} {w[4]}: {chem.AddDrug("Mouth", int.Parse(w[2]), Num(w[3]), kind)}");
+        }
+
+        // The input device: grab, carry to, release.
+        private void Move(string[] w)
+        {
+            var go = Find(w[1]);
+            var mover = (SRMovePerformance)SRPerformanceFacade.GetPerformance<ISRMoveComponent>(go);
+            if (w[2] == "begin") mover.BeginMove("mastercontrol0");
+            else if (w[2] == "to") mover.MoveTo(Vec(w, 3));
+            else mover.EndMove();
+            _out.WriteLine($"move {w[1]} {w[2]}: at {go.transform.position}");
+        }
+
+        private void Pointer<T>(string name, ExecuteEvents.EventFunction<T> handler) where T : IEventSystemHandler
+        {
+            var go = Find(name);
+            var data = new PointerEventData(null) { position = Screen(go.transform.position) };
+            ExecuteEvents.Execute(go, data, handler);
+            _out.WriteLine($"{(handler == (object)ExecuteEvents.pointerDownHandler ? "press" : "release")} {name}");
+        }
+
+        // What a host script calls: a public method of the object's component TYPE, or a static one.
+        private void Call(string[] w, string line)
+        {
+            var dot = w[2].LastIndexOf('.');
+            var type = TypeByName(w[2].Substring(0, dot), false);
+            object target = w[1] == "-" ? null : Find(w[1]).GetComponent(type);
+            var args = w.Skip(3).ToArray();
+            var method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
+                .First(m => m.Name == w[2].Substring(dot + 1) && m.GetParameters().Length >= args.Length
+                    && m.GetParameters().Skip(args.Length).All(p => p.IsOptional));
+            var pars = method.GetParameters();
+            var values = pars.Select((p, i) => i < args.Length ? Convert(Value(args[i]), p.ParameterType) : p.DefaultValue).ToArray();
+            var result = method.Invoke(target, values);
+            _out.WriteLine($"call {w[1]} {w[2]}{(method.ReturnType == typeof(void) ? "" : ": " + Text(result))}");
+        }
+
         private void Show(string name)
         {
             var go = Find(name);
@@ -161,11 +230,16 @@ namespace LabHost
             {
                 var actor = actorCom.actor;
                 var tags = (IEnumerable<string>)Field(actor, "_tags");
-                var states = ((IEnumerable<IState>)Field(actor, "_states")).Concat((IEnumerable<IState>)Field(actor, "_addStates"));
+                var states = ((IEnumerable<IState>)Field(actor, "_states")).Concat((IEnumerable<IState>)Field(actor, "_addStates")).Where(s => !s.IsRemoved());
                 var attrs = (IDictionary<string, object>)Field(actor, "_attibutes");
                 _out.WriteLine($"  tags: {string.Join(", ", tags)}");
                 _out.WriteLine($"  states: {string.Join(", ", states.Select(s => s.GetType().Name + (s.id != 0 ? "(" + s.id + ")" : "")))}");
                 _out.WriteLine($"  attributes: {string.Join(", ", attrs.Select(kv => kv.Key + "=" + Text(kv.Value)))}");
+            }
+            var chem = go.GetComponent<ChemistryContainerComponent>();
+            if (chem)
+            {
+                _out.WriteLine($"  reagents: {string.Join(", ", chem.GetArtifacts().Select(a => $"{a.DrugId} {a.PhyType} mass {a.Mass:0.###} volume {a.Volume:0.###}"))}");
             }
         }
 
@@ -193,16 +267,16 @@ namespace LabHost
             return Camera.main.WorldToScreenPoint(world);
         }
 
-        private static Type TypeByName(string name)
+        private static Type TypeByName(string name, bool component = true)
         {
             foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
             {
                 foreach (var type in asm.GetTypes())
                 {
-                    if ((type.Name == name || type.FullName == name) && typeof(Component).IsAssignableFrom(type)) return type;
+                    if ((type.Name == name || type.FullName == name) && (!component || typeof(Component).IsAssignableFrom(type))) return type;
                 }
             }
-            throw new ArgumentException($"no component type {name}");
+            throw new ArgumentException($"no type {name}");
         }
 
         private static string Rest(string line, int skip)
@@ -241,6 +315,7 @@ namespace LabHost
         {
             if (val is string s && typeof(Component).IsAssignableFrom(type)) return Find(s).GetComponent(type);
             if (val is string s2 && type == typeof(GameObject)) return Find(s2);
+            if (val is string s3 && type == typeof(Transform)) return Find(s3).transform;
             if (type.IsEnum) return Enum.Parse(type, val.ToString());
             if (type.IsInstanceOfType(val)) return val;
             return System.Convert.ChangeType(val, type, CultureInfo.InvariantCulture);
