@@ -112,6 +112,14 @@ namespace LabHost
                     Microphone.SetVolume(Num(w[1]));
                     _out.WriteLine($"mic {w[1]}");
                     break;
+                case "setting":
+                    _settings.SetValue(w[1], Num(w[2]));
+                    _out.WriteLine($"setting {w[1]} {w[2]}");
+                    break;
+                case "slider":
+                    DependencyInjection.Container.ResolveKeyed<IPourView>("PourView").pourProcess = Num(w[1]);
+                    _out.WriteLine($"slider {w[1]}");
+                    break;
                 case "wait": EngineLoop.Run(Num(w[1])); break;
                 case "show": Show(w[1]); break;
                 default: _out.WriteLine($"unknown command: {w[0]}"); break;
@@ -199,8 +207,8 @@ namespace LabHost
         private void Pointer<T>(string name, ExecuteEvents.EventFunction<T> handler) where T : IEventSystemHandler
         {
             var go = Find(name);
-            var data = new PointerEventData(null) { position = Screen(go.transform.position) };
-            ExecuteEvents.Execute(go, data, handler);
+            var data = new PointerEventData(null) { position = Screen(go.transform.position), pointerCurrentRaycast = new RaycastResult { gameObject = go } };
+            ExecuteEvents.ExecuteHierarchy(go, data, handler);
             _out.WriteLine($"{(handler == (object)ExecuteEvents.pointerDownHandler ? "press" : "release")} {name}");
         }
 
@@ -208,14 +216,27 @@ namespace LabHost
         private void Call(string[] w, string line)
         {
             var dot = w[2].LastIndexOf('.');
-            var type = TypeByName(w[2].Substring(0, dot), false);
-            object target = w[1] == "-" ? null : Find(w[1]).GetComponent(type);
+            var type = TypeByName(w[2].Substring(0, dot), w[1] != "-");
+            // NAME = -: a static method, or one of the type's static Instance (a singleton).
+            object target = w[1] == "-" ? type.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy)?.GetValue(null) : Find(w[1]).GetComponent(type);
             var args = w.Skip(3).ToArray();
-            var method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
-                .First(m => m.Name == w[2].Substring(dot + 1) && m.GetParameters().Length >= args.Length
-                    && m.GetParameters().Skip(args.Length).All(p => p.IsOptional));
-            var pars = method.GetParameters();
-            var values = pars.Select((p, i) => i < args.Length ? Convert(Value(args[i]), p.ParameterType) : p.DefaultValue).ToArray();
+            var methods = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
+                .Where(m => m.Name == w[2].Substring(dot + 1) && m.GetParameters().Length >= args.Length
+                    && m.GetParameters().Skip(args.Length).All(p => p.IsOptional)).ToList();
+            MethodInfo method = null;
+            object[] values = null;
+            // The first overload whose parameters take the arguments.
+            foreach (var m in methods)
+            {
+                try
+                {
+                    values = m.GetParameters().Select((p, i) => i < args.Length ? Convert(Value(args[i]), p.ParameterType) : p.DefaultValue).ToArray();
+                    method = m;
+                    break;
+                }
+                catch (Exception) when (m != methods.Last()) { }
+            }
+            if (method == null) throw new InvalidOperationException($"no method {w[2]}");
             var result = method.Invoke(target, values);
             _out.WriteLine($"call {w[1]} {w[2]}{(method.ReturnType == typeof(void) ? "" : ": " + Text(result))}");
         }
@@ -318,6 +339,25 @@ namespace LabHost
             if (val is string s3 && type == typeof(Transform)) return Find(s3).transform;
             if (type.IsEnum) return Enum.Parse(type, val.ToString());
             if (type.IsInstanceOfType(val)) return val;
+            // An event handler: prints TAG and the payload each time it fires.
+            if (val is string s5 && type == typeof(Action<object>)) return (Action<object>)(p => _out.WriteLine($"{s5} {Text(p)}"));
+            // A hook: prints TAG and its payload list each time it fires.
+            if (val is string s4 && type == typeof(Action<List<object>>))
+                return (Action<List<object>>)(p => _out.WriteLine($"{s4} {string.Join(", ", p.Select(o => o is UnityEngine.Object u ? u.name : Text(o)))}"));
+            // [..] to an array, {..} to a dictionary; items and keys as for attr, or object names.
+            if (val is JsonData js && type.IsArray)
+            {
+                var arr = Array.CreateInstance(type.GetElementType(), js.Count);
+                for (int i = 0; i < js.Count; i++) arr.SetValue(Convert(Value(js[i].ToString()), type.GetElementType()), i);
+                return arr;
+            }
+            if (val is JsonData jd && typeof(IDictionary).IsAssignableFrom(type))
+            {
+                var dict = (IDictionary)Activator.CreateInstance(type);
+                var kv = type.GetGenericArguments();
+                foreach (string k in jd.Keys) dict[Convert(Value(k), kv[0])] = Convert(Value(jd[k].ToString()), kv[1]);
+                return dict;
+            }
             return System.Convert.ChangeType(val, type, CultureInfo.InvariantCulture);
         }
 

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace VLab.Tests
 {
-    public class ActorSystemTests
+    public class ActorSystemTests : SceneTest
     {
         private static object ConfigField(IState state, string field)
         {

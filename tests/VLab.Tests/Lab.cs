@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Linq;
 using LabHost;
 using UnityEngine;
 using VLabInteractiveAbility;
@@ -37,5 +39,27 @@ namespace VLab.Tests
         public static GameObject Object(string name) => GameObject.Find(name);
 
         public static IActor Actor(string name) => InteractAbilitySystem.GetActor(Object(name));
+    }
+
+    /// <summary>
+    /// Ends each test by destroying what its scene left (the host's singletons stay), so that
+    /// tests neither see nor pay for each other's objects.
+    /// </summary>
+    public abstract class SceneTest : IDisposable
+    {
+        public void Dispose()
+        {
+            // States end first, so that what they hand back to pools is still alive.
+            foreach (var actorComponent in UnityEngine.Object.FindObjectsOfType<ActorComponent>())
+            {
+                actorComponent.actor?.RemoveAllState();
+            }
+            EngineLoop.Frame();
+            foreach (var t in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => !t.parent && !t.name.StartsWith("[Singleton]")))
+            {
+                UnityEngine.Object.Destroy(t.gameObject);
+            }
+            EngineLoop.Frame();
+        }
     }
 }

@@ -103,5 +103,18 @@ namespace UnityEngine.EventSystems
             }
             return handlers.Count > 0;
         }
+
+        // Executes on the first object from root up its parents that handles T; that object, or null.
+        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
+        {
+            for (Transform t = root.transform; t != null; t = t.parent)
+            {
+                if (Execute(t.gameObject, eventData, callbackFunction))
+                {
+                    return t.gameObject;
+                }
+            }
+            return null;
+        }
     }
 }

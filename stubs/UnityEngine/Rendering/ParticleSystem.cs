@@ -5,7 +5,7 @@ namespace UnityEngine
 {
     // Keeps its module values and runs a plain simulation in the engine loop's physics phase:
     // particles start at the object, move along its forward at startSpeed, fall by gravityModifier
-    // and die after startLifetime. Collisions are not simulated.
+    // and die after startLifetime or where they meet a collider.
     public class ParticleSystem : Component
     {
         public struct MinMaxCurve
@@ -55,7 +55,7 @@ namespace UnityEngine
             public MinMaxCurve rateOverTime { get { return _ps._rateOverTime; } set { _ps._rateOverTime = value; } }
         }
 
-        // Values kept for the particle collision dispatch (not simulated yet).
+        // Values kept only: every system's particles collide.
         public struct CollisionModule
         {
             private readonly ParticleSystem _ps;
@@ -239,11 +239,42 @@ namespace UnityEngine
                     continue;
                 }
                 p.velocity += g * dt;
+                Vector3 from = p.position;
                 p.position += p.velocity * dt;
                 _particles[i] = p;
+                if (Collide(from, p.position))
+                {
+                    _particles.RemoveAt(i);
+                }
             }
-            // Hook for particle collisions: the collision module's values are kept; testing moved
-            // particles against colliders and sending OnParticleCollision is not done yet.
+        }
+
+        // A drop whose move this step meets a collider dies there; as in Unity, OnParticleCollision
+        // goes to this system's object (with the hit object) and to the hit object (with this one).
+        private bool Collide(Vector3 from, Vector3 to)
+        {
+            Vector3 move = to - from;
+            if (move == Vector3.zero)
+            {
+                return false;
+            }
+            RaycastHit[] hits = Physics.RaycastAll(from, move, move.magnitude);
+            if (hits.Length == 0)
+            {
+                return false;
+            }
+            RaycastHit nearest = hits[0];
+            foreach (var hit in hits)
+            {
+                if (hit.distance < nearest.distance)
+                {
+                    nearest = hit;
+                }
+            }
+            GameObject other = nearest.collider.gameObject;
+            gameObject.SendMessage("OnParticleCollision", other);
+            other.SendMessage("OnParticleCollision", gameObject);
+            return true;
         }
     }
 }
