@@ -222,7 +222,7 @@ namespace VLabGeneralAbility
             {
                 Dictionary<string, string> param = new Dictionary<string, string>();
                 param.Add("QiPao3D_EmitParams", "1");
-                param.Add("FeiTeng", "Disappear");
+                param.Add(PhenomenonType.Bubble == data.phenType ? "Bubble" : "FeiTeng", "Disappear");
 
                 //SameTypeCheck
                 engineID = _agent.CanCreatSameTypePhenomenon((int)AttachPhenomenonType.LiquidParticleEffect);

@@ -24,6 +24,7 @@ namespace VLabGeneralAbility
         private float _temperatureStep = 0f;
         private float _currentTemperature = 0f;
         private float _electricPotentialStep = 0f;
+        private float _currentElectricPotential = 0f;
         private System.Action<float> _massAction = null;
         private System.Action<float> _temperatureAction = null;
         private System.Action<float> _electricPotentialAction = null;
@@ -206,11 +207,11 @@ namespace VLabGeneralAbility
             float electricPotential = float.Parse(obj.ToString());
 
             // 距离上次触发相差不足, 差值不为0
-            if (Math.Abs(_electricPotentialStep - electricPotential) < _electricPotentialStep && electricPotential != 0f)
+            if (Math.Abs(_currentElectricPotential - electricPotential) < _electricPotentialStep && electricPotential != 0f)
                 return;
 
-            _electricPotentialStep = electricPotential;
-            _electricPotentialAction(_electricPotentialStep);
+            _currentElectricPotential = electricPotential;
+            _electricPotentialAction(_currentElectricPotential);
         }
 
         public bool RegisterMassAction(System.Action<float> massAction, float massStep)

@@ -306,7 +306,7 @@ namespace ASEVLabChemistryContainer
         /// Stand-in only: starts a phenomenon of the named PhenomenonType involving everything here.
         /// value is the boiling strength or bubble amount; related lists matter names, comma separated.
         /// </summary>
-        public string RaisePhenomenon(string phenType, double value, string related)
+        public string RaisePhenomenon(string phenType, double value, string related = null)
         {
             var phen = new DrugPhenomenon();
             phen.phenType = (PhenomenonType)Enum.Parse(typeof(PhenomenonType), phenType);
