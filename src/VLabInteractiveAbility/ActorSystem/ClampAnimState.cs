@@ -92,8 +92,7 @@ namespace VLabInteractiveAbility.ActorSystem
 				move.SetEnableCtrl (true);
 			}
 
-			// targetActor is null if OnAdd exited at its first check.
-			var move2 = SRPerformanceFacade.GetPerformance<ISRMoveComponent>(targetActor.gameObject);
+			var move2 = null == targetActor ? null : SRPerformanceFacade.GetPerformance<ISRMoveComponent>(targetActor.gameObject);
 			if (null != move2) {
 				move2.SetEnableCtrl (true);
 			}
