@@ -523,7 +523,7 @@ namespace VLabInteractiveAbility
                     return false;
                 foreach (var capableThis in beJointedPoint.CanJointThisPoints)
                 {
-                    if (jpc.CanJoint(capableThis.CombinedTag, capableThis.JointThisMaxCount))
+                    if (jpc.CanJoint(beJointedPoint.CombinedTag, capableThis.JointThisMaxCount))
                     {
                         return true;
                     }

@@ -700,10 +700,12 @@ namespace VLabInteractiveAbility
 
                     #region 这个步骤也许不用显式的做
                     Ignore(c.BeJointedPointComponent, false);
+                    // OnRemove recycles the solution, which clears its BeJointedPointComponent.
+                    var bjpc = c.BeJointedPointComponent;
                     c.OnRemove();
                     #endregion
 
-                    EmitEvent(JointComponentEventNames.ON_DISJOINT, c.BeJointedPointComponent);
+                    EmitEvent(JointComponentEventNames.ON_DISJOINT, bjpc);
                 }
                 childs.Clear();
                 childs = null;
