@@ -17,18 +17,17 @@ namespace VLabInteractiveAbility
             {
                 return null;
             }
-            // A marker hidden by its last user is shown again.
-            go.SetActive(true);
             return go.GetOrAddComponent<GuideComponent>();
         }
 
         /// <summary>
-        /// Puts the marker back into the pool.
+        /// Puts the marker back into the pool, shown, as the pool's other users expect it.
         /// </summary>
         public static void Destroy(GuideComponent guide)
         {
             if (guide)
             {
+                guide.gameObject.SetActive(true);
                 JointPointManager.Instance.GuidePointPool.Recycle(guide.gameObject);
             }
         }

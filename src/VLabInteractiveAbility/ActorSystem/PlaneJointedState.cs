@@ -146,9 +146,7 @@ namespace VLabInteractiveAbility.ActorSystem {
                         );
                 }
                 int jointedPointId = v.GetId();
-                // Removal is typed as LineSlideClampConstraintData although this state created
-                // rectangle data.
-                SlideClampConstraintDataContainer.Remove<LineSlideClampConstraintData>(jointedPointId.ToString());
+                SlideClampConstraintDataContainer.Remove<RectangleSlideClampConstraintData>(jointedPointId.ToString());
             }
             data = _pair.Value.GetData(_actionConfig.inverse);
         }

@@ -65,7 +65,7 @@ namespace VLabInteractiveAbility.ActorSystem
 			context.data = _curSelect;
 
 			if (_curSelect.HasValue) {
-				_curSelect.Value.detected.actor.RemoveState (_curSelectDetectState);
+				_curSelect.Value.detector.actor.RemoveState (_curSelectDetectState);
 			}
 
 			if (_curGuidePairs != null) {
@@ -103,7 +103,7 @@ namespace VLabInteractiveAbility.ActorSystem
 			// picked again on a later tick once the forbid state is gone.
 			if (owner.HasState<ForbidDetectState>()) {
 				if (this._curSelect.HasValue) {
-					this._curSelect.Value.detected.actor.RemoveState (this._curSelectDetectState);
+					this._curSelect.Value.detector.actor.RemoveState (this._curSelectDetectState);
 					this._curSelect = null;
 				}
 				return;
