@@ -341,8 +341,8 @@ public class DropperComponent : MonoBehaviour, IPointerDownHandler, IPointerUpHa
         if (Liquid != null)
             oneSpill.GetComponent<Renderer>().material.color = Color.Lerp(Liquid.liquidColor1, Liquid.liquidColor2, UnityEngine.Random.value);
         Sequence seq = DOTween.Sequence();
-        // The droplet falls to the container bottom in 0.5 s and is destroyed on completion.
-        Tweener tweener = oneSpill.transform.DOMove(bottomPos.Value, 0.5f);
+        // The droplet falls to the container bottom in the given time and is destroyed on completion.
+        Tweener tweener = oneSpill.transform.DOMove(bottomPos.Value, time);
         seq.Append(tweener);
 
         //完成后移除
