@@ -529,8 +529,7 @@ namespace VLabInteractiveAbility.ActorSystem
                 Debug.LogWarning("no found the ownerContainer");
                 return;
             }
-            // The values are compared exactly, so equal weights move nothing. _drugWeight is not
-            // updated, so closing the dialog twice moves the difference twice.
+            // The values are compared exactly, so equal weights move nothing.
             if (value < this._drugWeight)
             {
                 ownerContainer.TryTransSolid(targetContainer, this._drugWeight - value, CurveType.CurveType_1);
@@ -539,6 +538,7 @@ namespace VLabInteractiveAbility.ActorSystem
             {
                 targetContainer.TryTransSolid(ownerContainer, value - this._drugWeight, CurveType.CurveType_1);
             }
+            this._drugWeight = value;
             // Setting zero ends the spoon's scoop-up state and resets the dial range and value.
             if (value == 0)
             {
