@@ -117,7 +117,7 @@ namespace VLabInteractiveAbility.ActorSystem
                 var endTrans = target.transform.Find(endPath);
                 if(null == startTrans || null == endTrans)
                 {
-                    Debug.LogWarning("SliceState, no found the target trans, startPath = " + startPath + ", endTrans = " + endTrans); 
+                    Debug.LogWarning("SliceState, no found the target trans, startPath = " + startPath + ", endPath = " + endPath); 
                     return;
                 }
 
