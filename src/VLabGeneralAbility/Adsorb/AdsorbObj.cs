@@ -164,12 +164,11 @@ namespace VLabGeneralAbility.Adsorb
 
             _list.Sort(delegate (AdsorbObj x,AdsorbObj y)
             {
-                // TryGetValue overwrites these with 0 when a name is missing, so unlisted names
-                // rank as priority 0, not -256.
-                int _p1 = -256;
-                int _p2 = -256;
-                priorities.TryGetValue(x.AdsorbName, out _p1);
-                priorities.TryGetValue(y.AdsorbName, out _p2);
+                // Unlisted names rank as priority -256.
+                int _p1;
+                int _p2;
+                if (!priorities.TryGetValue(x.AdsorbName, out _p1)) _p1 = -256;
+                if (!priorities.TryGetValue(y.AdsorbName, out _p2)) _p2 = -256;
                 if (_p1 != _p2)
                 {
                     // Higher priority comes first; equal priorities fall back to nearest first.

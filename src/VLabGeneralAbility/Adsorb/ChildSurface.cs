@@ -15,12 +15,14 @@ namespace VLabGeneralAbility.Adsorb
             type = AdsorbObj.AdsorbType.SURFACE;
         }
 
+        private List<string> _parentSetting = new List<string>();
+
         /// <summary>
-        /// Always null, so a surface child matches no parent names.
+        /// Always empty, so a surface child matches no parent names.
         /// </summary>
         public List<string> GetParentSetting
         {
-            get { return null; }
+            get { return _parentSetting; }
         }
 
         public void DisPreAdsorbEnd(AdsorbObj _pa)

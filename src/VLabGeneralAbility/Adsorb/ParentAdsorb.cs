@@ -179,6 +179,7 @@ namespace VLabGeneralAbility.Adsorb
             if (!adsorbTypes.ContainsKey(_type) || _child == null)
                 return;
             adsorbTypes[_type].PreAdosrb();
+            preAdsorbEffect = null;
             GameObject go = _child.HostObj == null ? _child.gameObject : _child.HostObj.gameObject;
             switch (_child.GetTypeObj(_type).GetEffectType())
             {
