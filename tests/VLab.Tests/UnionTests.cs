@@ -100,6 +100,7 @@ namespace VLab.Tests
             lab.Run("move UnionC2 end\nwait 0.04");
             Assert.False(Lab.Object("UnionB2").GetComponent<Highlighter>().highlighted);
             Assert.False(Has("UnionB2", "GuideState"));
+            Assert.True(guide.gameObject.activeSelf);
             Assert.Contains("PreDetectState", capRemoved);
             Assert.DoesNotContain("PreDetectState", bottleRemoved);
         }
