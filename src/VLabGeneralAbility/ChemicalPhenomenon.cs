@@ -56,20 +56,5 @@ namespace VLabGeneralAbility
                 _liquidVolume = data as LiquidVolume;
             }
         }
-
-        public IReadOnlyDictionary<string, string> GetParams()
-        {
-            return _params;
-        }
-
-        public float GetWaterLevel()
-        {
-            return _waterLevel;
-        }
-
-        public LiquidVolume GetLiquidVolume()
-        {
-            return _liquidVolume;
-        }
     }
 }

@@ -7,6 +7,15 @@ using Xunit;
 
 namespace VLab.Tests
 {
+    /// <summary>What an effect recorded (it keeps it for the renderer, not for callers).</summary>
+    internal static class EffectRecord
+    {
+        public static T Recorded<T>(this ChemicalPhenomenon effect, string field) =>
+            (T)typeof(ChemicalPhenomenon).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(effect);
+
+        public static Dictionary<string, string> Params(this ChemicalPhenomenon effect) => effect.Recorded<Dictionary<string, string>>("_params");
+    }
+
     public class ChemistryTests : SceneTest
     {
         // A vessel: mouth, bottom and a liquid child; the chemistry container names them in its paths.
@@ -73,14 +82,14 @@ namespace VLab.Tests
             lab.Run("drug ChemP 7 30 liquid\nwait 0.1");
 
             Assert.NotNull(Effect("ChemPMouth", AttachPhenomenonType.FireEffect));
-            Assert.Equal("铁丝", Effect("ChemPBottom", AttachPhenomenonType.SmokeEffect).GetParams()["SmokeAmountParams"]);
-            Assert.Equal("Defaut", Effect("ChemPBottom", AttachPhenomenonType.FogEffect).GetParams()["FogParams"]);
+            Assert.Equal("铁丝", Effect("ChemPBottom", AttachPhenomenonType.SmokeEffect).Params()["SmokeAmountParams"]);
+            Assert.Equal("Defaut", Effect("ChemPBottom", AttachPhenomenonType.FogEffect).Params()["FogParams"]);
             Assert.NotNull(Effect("ChemPLiquid", AttachPhenomenonType.MeshEffect));
             var liquid = Effect("ChemPLiquid", AttachPhenomenonType.LiquidParticleEffect);
-            Assert.Equal("3", liquid.GetParams()["FeiTeng"]);
-            Assert.Equal("2", liquid.GetParams()["Bubble"]);
-            Assert.Same(Lab.Object("ChemPLiquid").GetComponent<LiquidVolumeFX.LiquidVolume>(), liquid.GetLiquidVolume());
-            Assert.Equal(0.3f, liquid.GetWaterLevel(), 3);
+            Assert.Equal("3", liquid.Params()["FeiTeng"]);
+            Assert.Equal("2", liquid.Params()["Bubble"]);
+            Assert.Same(Lab.Object("ChemPLiquid").GetComponent<LiquidVolumeFX.LiquidVolume>(), liquid.Recorded<LiquidVolumeFX.LiquidVolume>("_liquidVolume"));
+            Assert.Equal(0.3f, liquid.Recorded<float>("_waterLevel"), 3);
 
             chem.EndPhenomenon(fire);
             chem.EndPhenomenon(smoke);
@@ -104,8 +113,8 @@ namespace VLab.Tests
             chem.RaisePhenomenon("Boiling", 3);
             chem.EndPhenomenon(chem.RaisePhenomenon("Bubble", 2));
             var liquid = Effect("ChemQLiquid", AttachPhenomenonType.LiquidParticleEffect);
-            Assert.Equal("Disappear", liquid.GetParams()["Bubble"]);
-            Assert.Equal("3", liquid.GetParams()["FeiTeng"]);
+            Assert.Equal("Disappear", liquid.Params()["Bubble"]);
+            Assert.Equal("3", liquid.Params()["FeiTeng"]);
         }
 
         [Fact]
