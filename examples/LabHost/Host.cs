@@ -341,6 +341,7 @@ namespace LabHost
             if (type.IsInstanceOfType(val)) return val;
             // An event handler: prints TAG and the payload each time it fires.
             if (val is string s5 && type == typeof(Action<object>)) return (Action<object>)(p => _out.WriteLine($"{s5} {Text(p)}"));
+            if (val is string s6 && type == typeof(Action<float>)) return (Action<float>)(p => _out.WriteLine($"{s6} {p}"));
             // A hook: prints TAG and its payload list each time it fires.
             if (val is string s4 && type == typeof(Action<List<object>>))
                 return (Action<List<object>>)(p => _out.WriteLine($"{s4} {string.Join(", ", p.Select(o => o is UnityEngine.Object u ? u.name : Text(o)))}"));

@@ -7,12 +7,10 @@ namespace HighlightingSystem
     {
         // Stand-in only: what the renderer would show.
         public bool highlighted { get; private set; }
-        public Color highlightColor { get; private set; }
 
         public void Highlight(bool flag, Color color)
         {
             highlighted = flag;
-            highlightColor = color;
         }
     }
 }

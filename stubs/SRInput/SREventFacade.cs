@@ -10,11 +10,8 @@ namespace SRInputEventSystemLib
 
     public class SREventObject : ISREventObject
     {
-        public readonly GameObject gameObject;
-
         public SREventObject(GameObject go)
         {
-            gameObject = go;
         }
     }
 

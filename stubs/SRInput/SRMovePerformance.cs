@@ -21,13 +21,9 @@ namespace SRInputPerformanceLib
         private Vector3 _planeNormal;
         private Vector3 _planePoint;
         private string _moveKey;
-        // Kept only: the host places objects itself, so devices and climbing are not simulated.
-        private SupportDevice _support;
-        private bool _climbEnable = true;
 
         public void SetSupport(SupportDevice device)
         {
-            _support = device;
         }
 
         public void SetCallBack(string key, Action<SRInteractiveData> callBack)
@@ -69,7 +65,6 @@ namespace SRInputPerformanceLib
 
         public void SetClimbEnable(bool enable)
         {
-            _climbEnable = enable;
         }
 
         public void SetMovePlane(PlaneType planeType, Vector3 point)

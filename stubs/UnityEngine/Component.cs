@@ -26,13 +26,6 @@ namespace UnityEngine
             set { _gameObject.tag = value; }
         }
 
-        public bool CompareTag(string tag)
-        {
-            return _gameObject.CompareTag(tag);
-        }
-
-        public Component GetComponent(Type type) => _gameObject.GetComponent(type);
-
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
 
         public T GetComponentInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentInChildren<T>(includeInactive);
@@ -40,8 +33,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentsInChildren<T>(includeInactive);
 
         public T GetComponentInParent<T>() => _gameObject.GetComponentInParent<T>();
-
-        public void SendMessage(string methodName, object value = null) => _gameObject.SendMessage(methodName, value);
 
         // Lifecycle hooks, used by MonoBehaviour.
         internal virtual void Activate()

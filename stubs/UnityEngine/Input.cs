@@ -47,7 +47,6 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
         A = 97,
         B = 98,
         C = 99,

@@ -7,8 +7,6 @@ namespace UnityEngine
         private static float s_StartTime;
         internal static float s_Volume;
 
-        public static string[] devices => new[] { "Microphone" };
-
         // Stand-in only: the amplitude of the samples the recording clip yields.
         public static void SetVolume(float volume)
         {
@@ -22,11 +20,6 @@ namespace UnityEngine
             return s_Clip;
         }
 
-        public static bool IsRecording(string deviceName)
-        {
-            return s_Clip != null;
-        }
-
         // Samples recorded so far in simulated time, wrapping when looping.
         public static int GetPosition(string deviceName)
         {
@@ -36,11 +29,6 @@ namespace UnityEngine
             }
             int n = (int)((Time.time - s_StartTime) * s_Clip.frequency + 1e-3f);
             return s_Clip._loop ? n % s_Clip.samples : System.Math.Min(n, s_Clip.samples);
-        }
-
-        public static void End(string deviceName)
-        {
-            s_Clip = null;
         }
 
         internal static bool IsRecordingInto(AudioClip clip)
@@ -56,10 +44,6 @@ namespace UnityEngine
         public int samples { get; internal set; }
 
         public int frequency { get; internal set; }
-
-        public int channels => 1;
-
-        public float length => frequency == 0 ? 0f : (float)samples / frequency;
 
         // The recording clip yields samples of the host-set volume, alternating in sign.
         public bool GetData(float[] data, int offsetSamples)

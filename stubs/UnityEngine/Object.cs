@@ -109,10 +109,6 @@ namespace UnityEngine
             }
         }
 
-        public static void DontDestroyOnLoad(Object target)
-        {
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)Clone(original, null);
@@ -223,11 +219,6 @@ namespace UnityEngine
                 }
             }
             return null;
-        }
-
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            return (T)FindObjectOfType(typeof(T));
         }
 
         public static T[] FindObjectsOfType<T>() where T : Object

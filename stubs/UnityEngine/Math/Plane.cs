@@ -17,9 +17,6 @@ namespace UnityEngine
             _distance = -Vector3.Dot(_normal, inPoint);
         }
 
-        public Vector3 normal { get { return _normal; } set { _normal = value; } }
-        public float distance { get { return _distance; } set { _distance = value; } }
-
         // Signed: positive on the side the normal points to.
         public float GetDistanceToPoint(Vector3 point)
         {

@@ -7,16 +7,10 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
 
-        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
-
         // World axis-aligned box of the collider.
         public Bounds bounds => ComputeBounds();
 
         internal virtual Bounds ComputeBounds() => WorldBox.Of(transform, Vector3.zero, Vector3.one);
-
-        public Vector3 ClosestPointOnBounds(Vector3 position) => bounds.ClosestPoint(position);
-
-        public Vector3 ClosestPoint(Vector3 position) => bounds.ClosestPoint(position);
     }
 
     public class BoxCollider : Collider
@@ -25,40 +19,6 @@ namespace UnityEngine
         public Vector3 size { get; set; } = Vector3.one;
 
         internal override Bounds ComputeBounds() => WorldBox.Of(transform, center, size);
-    }
-
-    public class SphereCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-
-        internal override Bounds ComputeBounds()
-        {
-            Vector3 s = transform.lossyScale;
-            float r = radius * System.MathF.Max(System.MathF.Abs(s.x), System.MathF.Max(System.MathF.Abs(s.y), System.MathF.Abs(s.z)));
-            return new Bounds(transform.TransformPoint(center), Vector3.one * (2f * r));
-        }
-    }
-
-    public class CapsuleCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-        public float height { get; set; } = 2f;
-        // 0 = x, 1 = y, 2 = z axis.
-        public int direction { get; set; } = 1;
-
-        internal override Bounds ComputeBounds()
-        {
-            float d = 2f * radius, h = System.MathF.Max(height, d);
-            var size = new Vector3(direction == 0 ? h : d, direction == 1 ? h : d, direction == 2 ? h : d);
-            return WorldBox.Of(transform, center, size);
-        }
-    }
-
-    // Bounds from the object's scale: a unit box, as for a plain collider.
-    public class MeshCollider : Collider
-    {
     }
 
     internal static class WorldBox

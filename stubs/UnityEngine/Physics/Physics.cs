@@ -7,7 +7,6 @@ namespace UnityEngine
     public enum QueryTriggerInteraction
     {
         UseGlobal = 0,
-        Ignore = 1,
         Collide = 2
     }
 
@@ -15,20 +14,17 @@ namespace UnityEngine
     {
         private Collider _collider;
 
-        internal RaycastHit(Collider collider, Vector3 point, Vector3 normal, float distance)
+        internal RaycastHit(Collider collider, Vector3 point, float distance)
         {
             _collider = collider;
             this.point = point;
-            this.normal = normal;
             this.distance = distance;
         }
 
         public Collider collider => _collider;
         public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Transform transform => _collider != null ? _collider.transform : null;
-        public Rigidbody rigidbody => _collider != null ? _collider.attachedRigidbody : null;
     }
 
     // Queries test the world bounds (AABB) of every enabled collider on an active object.
@@ -129,7 +125,7 @@ namespace UnityEngine
                 {
                     if (!isRay)
                     {
-                        hits.Add(new RaycastHit(c, Vector3.zero, -dir, 0f));
+                        hits.Add(new RaycastHit(c, Vector3.zero, 0f));
                     }
                     continue;
                 }
@@ -139,23 +135,9 @@ namespace UnityEngine
                 }
                 Vector3 at = origin + dir * t;
                 Vector3 point = isRay ? at : b.ClosestPoint(at);
-                hits.Add(new RaycastHit(c, point, FaceNormal(grown, at), t));
+                hits.Add(new RaycastHit(c, point, t));
             }
             return hits.ToArray();
-        }
-
-        // Outward normal of the box face nearest to a point on its surface.
-        private static Vector3 FaceNormal(Bounds b, Vector3 p)
-        {
-            Vector3 d = p - b.center, e = b.extents;
-            float fx = e.x > 0f ? MathF.Abs(d.x) / e.x : 1f;
-            float fy = e.y > 0f ? MathF.Abs(d.y) / e.y : 1f;
-            float fz = e.z > 0f ? MathF.Abs(d.z) / e.z : 1f;
-            if (fx >= fy && fx >= fz)
-            {
-                return new Vector3(MathF.Sign(d.x), 0f, 0f);
-            }
-            return fy >= fz ? new Vector3(0f, MathF.Sign(d.y), 0f) : new Vector3(0f, 0f, MathF.Sign(d.z));
         }
     }
 }

@@ -6,7 +6,6 @@ namespace UnityEngine
     public struct CombineInstance
     {
         public Mesh mesh { get; set; }
-        public int subMeshIndex { get; set; }
         public Matrix4x4 transform { get; set; }
     }
 
@@ -17,7 +16,6 @@ namespace UnityEngine
         private int[] _triangles = new int[0];
 
         public Bounds bounds { get; set; }
-        public int vertexCount => _vertices.Length;
 
         public Vector3[] vertices
         {
@@ -27,12 +25,6 @@ namespace UnityEngine
                 _vertices = (Vector3[])value.Clone();
                 RecalculateBounds();
             }
-        }
-
-        public int[] triangles
-        {
-            get { return (int[])_triangles.Clone(); }
-            set { _triangles = (int[])value.Clone(); }
         }
 
         public void RecalculateBounds()

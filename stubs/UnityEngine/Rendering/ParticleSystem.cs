@@ -15,20 +15,12 @@ namespace UnityEngine
             public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
         }
 
-        public struct MinMaxGradient
-        {
-            public MinMaxGradient(Color color) { this.color = color; }
-            public Color color { get; set; }
-            public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
-        }
-
         public struct Particle
         {
             public Vector3 position { get; set; }
             public Vector3 velocity { get; set; }
             public float startSize { get; set; }
             public float size { get { return startSize; } set { startSize = value; } }
-            public float startLifetime { get; set; }
             public float remainingLifetime { get; set; }
         }
 
@@ -37,14 +29,7 @@ namespace UnityEngine
         {
             private readonly ParticleSystem _ps;
             internal MainModule(ParticleSystem ps) { _ps = ps; }
-            public float duration { get { return _ps._duration; } set { _ps._duration = value; } }
-            public bool loop { get { return _ps._loop; } set { _ps._loop = value; } }
-            public MinMaxCurve startLifetime { get { return _ps._startLifetime; } set { _ps._startLifetime = value; } }
-            public MinMaxCurve startSpeed { get { return _ps._startSpeed; } set { _ps._startSpeed = value; } }
-            public MinMaxCurve startSize { get { return _ps._startSize; } set { _ps._startSize = value; } }
-            public MinMaxGradient startColor { get { return _ps._startColor; } set { _ps._startColor = value; } }
             public MinMaxCurve gravityModifier { get { return _ps._gravityModifier; } set { _ps._gravityModifier = value; } }
-            public int maxParticles { get { return _ps._maxParticles; } set { _ps._maxParticles = value; } }
         }
 
         public struct EmissionModule
@@ -52,16 +37,6 @@ namespace UnityEngine
             private readonly ParticleSystem _ps;
             internal EmissionModule(ParticleSystem ps) { _ps = ps; }
             public bool enabled { get { return _ps._emissionEnabled; } set { _ps._emissionEnabled = value; } }
-            public MinMaxCurve rateOverTime { get { return _ps._rateOverTime; } set { _ps._rateOverTime = value; } }
-        }
-
-        // Values kept only: every system's particles collide.
-        public struct CollisionModule
-        {
-            private readonly ParticleSystem _ps;
-            internal CollisionModule(ParticleSystem ps) { _ps = ps; }
-            public bool enabled { get { return _ps._collisionEnabled; } set { _ps._collisionEnabled = value; } }
-            public bool sendCollisionMessages { get { return _ps._sendCollisionMessages; } set { _ps._sendCollisionMessages = value; } }
         }
 
         // Systems with something to simulate; kept outside the objects so copies start unsubscribed.
@@ -74,13 +49,10 @@ namespace UnityEngine
         private MinMaxCurve _startLifetime = 5f;
         private MinMaxCurve _startSpeed = 5f;
         private MinMaxCurve _startSize = 1f;
-        private MinMaxGradient _startColor = Color.white;
         private MinMaxCurve _gravityModifier = 0f;
         private int _maxParticles = 1000;
         private bool _emissionEnabled = true;
         private MinMaxCurve _rateOverTime = 10f;
-        private bool _collisionEnabled;
-        private bool _sendCollisionMessages;
         private bool _emitting;
         private bool _paused;
         private float _time;
@@ -102,16 +74,12 @@ namespace UnityEngine
 
         public MainModule main => new MainModule(this);
         public EmissionModule emission => new EmissionModule(this);
-        public CollisionModule collision => new CollisionModule(this);
 
         public float gravityModifier
         {
             get { return _gravityModifier.constant; }
             set { _gravityModifier = value; }
         }
-
-        public bool isPlaying => !_paused && (_emitting || Particles.Count > 0);
-        public bool isPaused => _paused;
         public int particleCount => Particles.Count;
 
         public void Play(bool withChildren = true)
@@ -138,22 +106,6 @@ namespace UnityEngine
             }
         }
 
-        public void Pause(bool withChildren = true)
-        {
-            foreach (var ps in Systems(withChildren))
-            {
-                ps._paused = true;
-            }
-        }
-
-        public void Clear(bool withChildren = true)
-        {
-            foreach (var ps in Systems(withChildren))
-            {
-                ps.Particles.Clear();
-            }
-        }
-
         public void Emit(int count)
         {
             Vector3 dir = transform.TransformDirection(Vector3.forward).normalized;
@@ -164,7 +116,6 @@ namespace UnityEngine
                     position = transform.position,
                     velocity = dir * _startSpeed.constant,
                     startSize = _startSize.constant,
-                    startLifetime = _startLifetime.constant,
                     remainingLifetime = _startLifetime.constant
                 });
             }

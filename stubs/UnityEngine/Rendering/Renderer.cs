@@ -35,12 +35,6 @@ namespace UnityEngine
             }
         }
 
-        public Material sharedMaterial
-        {
-            get { return _materials.Length > 0 ? _materials[0] : null; }
-            set { sharedMaterials = new[] { value }; }
-        }
-
         public Material[] sharedMaterials
         {
             get { return (Material[])_materials.Clone(); }
@@ -90,13 +84,6 @@ namespace UnityEngine
 
     public class MeshRenderer : Renderer
     {
-    }
-
-    public class SkinnedMeshRenderer : Renderer
-    {
-        public Mesh sharedMesh { get; set; }
-
-        internal override Mesh RenderedMesh => sharedMesh;
     }
 
     // Starts with a unit cube mesh, standing in for the asset's mesh.
