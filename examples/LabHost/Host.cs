@@ -103,7 +103,7 @@ namespace LabHost
                     else SRPerformanceFacade.KeyClick(w[1], w[2] == "down");
                     _out.WriteLine($"key {w[1]} {w[2]}");
                     break;
-                case "call": Call(w, line); break;
+                case "call": Call(w); break;
                 case "platform":
                     Application.platform = Enum.Parse<RuntimePlatform>(w[1]);
                     _out.WriteLine($"platform {w[1]}");
@@ -213,7 +213,7 @@ namespace LabHost
         }
 
         // What a host script calls: a public method of the object's component TYPE, or a static one.
-        private void Call(string[] w, string line)
+        private void Call(string[] w)
         {
             var dot = w[2].LastIndexOf('.');
             var type = TypeByName(w[2].Substring(0, dot), w[1] != "-");
