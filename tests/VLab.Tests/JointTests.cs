@@ -120,6 +120,18 @@ namespace VLab.Tests
         }
 
         [Fact]
+        public void PointsOnChildNodes_HookTheActorsMoveComponent()
+        {
+            var lab = new Lab();
+            lab.Run(Part("JointRimCap", 400, "rimcap", "object Rim at 0 -0.1 0 size 0.2 0.05 0.2 under @\n") + Part("JointRimPlug", 403, "plug") +
+                    Part("JointCartRail", 410, "rail", RailChildren) + Part("JointCart", 413, "cart", "object Shoe at 0 -0.1 0 size 0.1 0.05 0.1 under @\n") +
+                    "wait 0.1\nmove JointRimCap begin\nmove JointRimCap to 403 0.1 0\nmove JointRimCap end\n" +
+                    "move JointCart begin\nmove JointCart to 410.2 0.55 0\nmove JointCart end\nmove JointCart begin\nmove JointCart to 415 0.9 0.3");
+            AssertAt("JointRimPlug", 403, -0.2f, 0);
+            AssertAt("JointCart", 411, 0.6f, 0);
+        }
+
+        [Fact]
         public void LineSlide_StaysOnTheAxis_StopsAtABlockedEnd_EscapesPastAnOpenOne()
         {
             var lab = new Lab();
