@@ -745,8 +745,8 @@ namespace VLabInteractiveAbility
                 return;
             }
             // Toggles particle children only, so the marker object stays in place while its
-            // animation hides during a preview.
-            var particles = guidePoint.GetComponentsInChildren<ParticleSystem>();
+            // animation hides during a preview; hidden ones are found too, to show them again.
+            var particles = guidePoint.GetComponentsInChildren<ParticleSystem>(true);
             foreach (var p in particles)
             {
                 p.gameObject.SetActive(enable);

@@ -108,6 +108,15 @@ namespace VLab.Tests
         }
 
         [Fact]
+        public void GuideMarker_EffectComesBack_WhenThePartLeavesTheSocket()
+        {
+            var lab = new Lab();
+            lab.Run(Part("JointMarkBase", 420, "socket", SocketChild) + Part("JointMarkPlug", 423, "plug") + "wait 0.1\n" +
+                    "move JointMarkPlug begin\nmove JointMarkPlug to 420.05 0.65 0\nmove JointMarkPlug to 423 0 0");
+            Assert.True(Lab.Object("JointMarkBase").transform.Find("Socket/JointPointEffect(Clone)/Effect").gameObject.activeSelf);
+        }
+
+        [Fact]
         public void OpenDetectSocket_DraggedOntoAPart_TakesIt()
         {
             var lab = new Lab();
