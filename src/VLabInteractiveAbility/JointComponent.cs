@@ -856,6 +856,7 @@ namespace VLabInteractiveAbility
             {
                 if (joinitPoint.JointPointTag != null && joinitPoint.JointPointTag.Equals(tag))
                 {
+                    joinitPoint.FindUsefulBeJointedPoints();
                     joinitPoint.ExecuteJointDetect();
                     break;
                 }

@@ -227,6 +227,8 @@ namespace VLab.Tests
             lab.Run($"event {b} DISJOINT_ALL\nevent JointCtlCap JOINT_POINT_OPEN_DETECT {{\"selfTag\":\"Cap\",\"enable\":false}}\n" +
                     $"move JointCtlCap begin\nmove JointCtlCap to 370 0.9 0\nmove JointCtlCap end");
             Assert.False(Joined(p));
+            lab.Run("event JointCtlCap JOINT_POINT_EXECUTE_JOINT_DETECT Cap");
+            Assert.Same(Lab.Object("JointCtlCap").GetComponent<JointPointComponent>(), Be(p).Parents.Single());
         }
 
         [Fact]
