@@ -117,6 +117,19 @@ namespace VLab.Tests
         }
 
         [Fact]
+        public void Preview_OnTheDragAfterAJoin_StartsAfresh()
+        {
+            string b = "JointAgainBase", p = "JointAgainPlug";
+            var lab = new Lab();
+            lab.Run(Part(b, 430, "socket", SocketChild) + Part(p, 433, "plug") + "wait 0.1\n" +
+                    $"move {p} begin\nmove {p} to 430.05 0.65 0\nmove {p} end");
+            var log = Listen(new List<string>(), b, "OnBeforePreJoint", "OnPreJoint");
+            lab.Run($"move {p} begin\nmove {p} to 430.05 0.65 0");
+            Assert.Equal($"OnBeforePreJoint {p}", log.First());
+            Assert.False(Lab.Object(b).transform.Find("Socket/JointPointEffect(Clone)/Effect").gameObject.activeSelf);
+        }
+
+        [Fact]
         public void OpenDetectSocket_DraggedOntoAPart_TakesIt()
         {
             var lab = new Lab();
