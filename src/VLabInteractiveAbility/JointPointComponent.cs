@@ -423,8 +423,7 @@ namespace VLabInteractiveAbility
             * * 大多数情况下, 自己是母体, 所以配置点的约束方式的时候, 以此为准
             */
             AbsJointSolution jointSolution = null;
-            // The override is only checked for null, but JointConstraint is the value used.
-            var c = canJointThisPoint.OverrideJointConstraint == null ? Constraint : canJointThisPoint.JointConstraint;
+            var c = canJointThisPoint.JointConstraint ?? Constraint;
 
             if (canJointThisPoint.OpenSlideClamp)
             {

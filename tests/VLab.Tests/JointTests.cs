@@ -254,6 +254,8 @@ namespace VLab.Tests
             const string line = "\"selfTag\":\"Shoe\",\"otherTag\":\"Rail\",\"otherObjType\":3,\"constriant\":\"{\\\"JointType\\\":\\\"Line\\\",\\\"JointAxis\\\":\\\"X\\\",\\\"Min\\\":-{0},\\\"Max\\\":{0}}\"";
             lab.Run($"event {s} MODIFY_OVERRIDE_JOINT_CONSTRIANT {{{line.Replace("{0}", "0.2")}}}");
             AssertAt(s, 380.2f, 0.6f, 0);
+            lab.Run($"move {s} begin\nmove {s} to 385 0.6 0\nmove {s} end");
+            AssertAt(s, 380.2f, 0.6f, 0);
             lab.Run($"event {s} MODIFY_SLIDE_CLAMP_CONSTRIANT {{{line.Replace("{0}", "0.5")}}}\n" +
                     $"move {s} begin\nmove {s} to 385 0.6 0\nmove {s} end");
             AssertAt(s, 380.5f, 0.6f, 0);
