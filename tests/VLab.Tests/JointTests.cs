@@ -130,12 +130,12 @@ namespace VLab.Tests
         }
 
         [Fact]
-        public void OpenDetectSocket_DraggedOntoAPart_TakesIt()
+        public void OpenDetectSocket_DraggedOntoAPart_TakesIt_ByItsWholeBounds()
         {
             var lab = new Lab();
-            lab.Run(Part("JointCap", 330, "cap") + Part("JointCapPlug", 333, "plug") + "wait 0.1\n" +
-                    "move JointCap begin\nmove JointCap to 333 0.1 0\nmove JointCap end");
-            AssertAt("JointCapPlug", 333, -0.1f, 0);
+            lab.Run(Part("JointCap", 330, "cap", "object Handle at 0 -0.5 0 size 0.2 0.2 0.2 under @\n") + Part("JointCapPlug", 333, "plug") + "wait 0.1\n" +
+                    "move JointCap begin\nmove JointCap to 333 0.5 0\nmove JointCap end");
+            AssertAt("JointCapPlug", 333, 0.3f, 0);
             Assert.Same(Lab.Object("JointCap").GetComponent<JointPointComponent>(), Be("JointCapPlug").Parents.Single());
             lab.Run("move JointCap begin\nmove JointCap to 335 1 0\nmove JointCap end\nwait 0.05");
             AssertAt("JointCapPlug", 335, 0.8f, 0);
