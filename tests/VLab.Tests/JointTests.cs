@@ -81,12 +81,15 @@ namespace VLab.Tests
         [Theory]
         [InlineData(0)]
         [InlineData(1)]
+        [InlineData(2)]
         public void DragOntoSocket_ShowsGuideAndGhost_SnapsAndFollows(int detect)
         {
             string b = "JointDragBase" + detect, p = "JointDragPlug" + detect;
             int x = 310 + 10 * detect;
             var lab = new Lab();
             lab.Run(Part(b, x, "socket", SocketChild, detect) + Part(p, x + 3, "plug", "", detect) + "wait 0.1");
+            // Config reaches only 0 and 1: the Overlap finder is set by hand.
+            if (detect == 2) Be(p).FinderStrategyType = FinderStrategyType.Overlap;
             var log = Listen(Listen(new List<string>(), b, "OnBeforePreJoint", "OnJoint"), p, "OnBeJointed");
             var socket = Lab.Object(b).transform.Find("Socket");
 
