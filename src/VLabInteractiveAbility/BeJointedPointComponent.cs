@@ -431,7 +431,9 @@ namespace VLabInteractiveAbility
             {
                 parents = new List<JointPointComponent>();
             }
-            // Duplicates are not checked, so the same parent can be added twice.
+            // A parent already listed is ignored, as JointPointComponent.OnJoint ignores a child.
+            if (parents.Contains(parent))
+                return;
             parents.Add(parent);
 
             if (notify)

@@ -196,7 +196,7 @@ namespace VLab.Tests
             var lab = new Lab();
             lab.Run(Part(b, 360, "socket", SocketChild) + Part(p, 363, "plug") + "wait 0.1\n" +
                     $"move {p} begin\nmove {p} to 360.05 0.65 0\nmove {p} end");
-            var log = Listen(Listen(new List<string>(), b, "OnDisjoint"), p, "OnBeDisjointed");
+            var log = Listen(Listen(new List<string>(), b, "OnDisjoint"), p, "OnBeDisjointed", "OnBeJointed");
             var socket = Point(b, "Socket");
             lab.Run($"move {p} begin\nmove {p} to 363 0 0\nmove {p} end");
             Assert.False(Joined(p));
@@ -209,7 +209,8 @@ namespace VLab.Tests
                 $"event {p} BE_JOINTED_POINT_DISJOINT_ALL_BY_ENTITYID_AND_TAG {{{beSel}}}",
             })
             {
-                lab.Run(Joint(b, "Socket", p, "Plug"));
+                // Joining a plug already in its socket changes nothing.
+                lab.Run(Joint(b, "Socket", p, "Plug") + "\n" + Joint(b, "Socket", p, "Plug"));
                 Assert.True(Joined(p));
                 lab.Run(cmd);
                 Assert.False(Joined(p), cmd);
@@ -221,6 +222,7 @@ namespace VLab.Tests
             Assert.True(socket.CanJoint("2-Plug", 1));
             Assert.Equal(8, log.Count(l => l == $"OnDisjoint {p}"));
             Assert.Equal(8, log.Count(l => l == $"OnBeDisjointed {b}"));
+            Assert.Equal(7, log.Count(l => l == $"OnBeJointed {b}"));
         }
 
         [Fact]
