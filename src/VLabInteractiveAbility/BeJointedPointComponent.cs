@@ -201,7 +201,8 @@ namespace VLabInteractiveAbility
                     }
                 });
             }
-            if (rootMove != null)
+            // On the root both are one component, hooked once above.
+            if (rootMove != null && rootMove != isMove)
             {
                 rootMove.SetCallBack("mastercontrol0", info =>
                 {

@@ -90,7 +90,7 @@ namespace VLab.Tests
             lab.Run(Part(b, x, "socket", SocketChild, detect) + Part(p, x + 3, "plug", "", detect) + "wait 0.1");
             // Config reaches only 0 and 1: the Overlap finder is set by hand.
             if (detect == 2) Be(p).FinderStrategyType = FinderStrategyType.Overlap;
-            var log = Listen(Listen(new List<string>(), b, "OnBeforePreJoint", "OnJoint"), p, "OnBeJointed");
+            var log = Listen(Listen(new List<string>(), b, "OnBeforePreJoint", "OnPreJoint", "OnJoint"), p, "OnBeJointed");
             var socket = Lab.Object(b).transform.Find("Socket");
 
             lab.Run($"move {p} begin");
