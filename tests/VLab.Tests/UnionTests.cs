@@ -177,6 +177,26 @@ namespace VLab.Tests
         }
 
         [Fact]
+        public void InverseLineAndPlaneJoints_PutTheJointedStateOnTheSnappedPart_WhichSlides()
+        {
+            var lab = new Lab();
+            lab.Run(Item("UnionR10", 400, "rod.json", "Track 0.5 0 0 0.1") + Item("UnionS10", 403, "slider.json", "Tip 0 0 0 0.1") +
+                    "move UnionR10 begin\nmove UnionR10 to 402.5 0 0\nwait 0.04\nmove UnionR10 end\nwait 0.04");
+            AssertNear(new Vector3(403, 0.1f, 0), Pos("UnionS10"));
+            Assert.True(Has("UnionS10", "ForbidDetectState"));
+            lab.Run("move UnionS10 begin\nwait 0.04\nmove UnionS10 to 403.3 0.5 0.2\nmove UnionS10 end\nwait 0.04");
+            AssertNear(new Vector3(403.3f, 0.1f, 0), Pos("UnionS10"));
+            lab.Run("event UnionS10 UNION_CLEAR_JOINT_STATE {\"pointType\":\"slide\"}\nwait 0.04");
+            Assert.False(Has("UnionR10", "LineJointState"));
+
+            lab.Run(Item("UnionP10", 406, "plate.json") + "move UnionR10 begin\nmove UnionR10 to 405.5 0 0\nwait 0.04\nmove UnionR10 end\nwait 0.04\n" +
+                    "move UnionP10 begin\nwait 0.04\nmove UnionP10 to 406.2 0.5 0.2\nmove UnionP10 end\nwait 0.04");
+            AssertNear(new Vector3(406.2f, 0.1f, 0.2f), Pos("UnionP10"));
+            Assert.True(Has("UnionP10", "PlaneJointedState"));
+            Assert.False(Has("UnionR10", "ForbidDetectState"));
+        }
+
+        [Fact]
         public void PlaneJoint_SlidesInItsPlane_AndClearingItDropsTheRectangleLimit()
         {
             var lab = new Lab();

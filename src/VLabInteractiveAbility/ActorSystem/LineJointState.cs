@@ -31,9 +31,9 @@ namespace VLabInteractiveAbility.ActorSystem {
 
             context.creator = owner;
             context.link = this;
-            // The partner state goes on the pair's detector point, and context must already carry
-            // creator and link.
-            _link = value.detector.AddState<LineJointedState>(context);
+            // The partner state goes on the jointed point, and context must already carry creator
+            // and link.
+            _link = _jointedPoint.AddState<LineJointedState>(context);
             _jointPoint.actor.AddClimbIgnoreObject(_jointedPoint.actor);
             _jointPoint.actor.AddLinkActor(_jointedPoint.actor);
 
