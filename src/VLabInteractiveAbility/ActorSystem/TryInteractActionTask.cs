@@ -110,9 +110,8 @@ namespace VLabInteractiveAbility.ActorSystem{
                 IActor clamped = pair.detected.actor;
                 context.select = clamped;
                 context.data = res;
-                // The slice state is added to the acting actor, not to the detector or detected
-                // actor.
-                ActorExtension.AddState(actor, StateId.SLICE_STATE, context);
+                // The slice state goes on the detector actor, whichever actor runs the task.
+                ActorExtension.AddState(root, StateId.SLICE_STATE, context);
             }
         }
     }
