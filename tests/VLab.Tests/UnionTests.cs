@@ -243,6 +243,18 @@ namespace VLab.Tests
         }
 
         [Fact]
+        public void ClampPlace_ReleasedOverTheHolder_PutsTheCarriedItemDown()
+        {
+            var lab = new Lab();
+            lab.Run(Bottle("UnionB11", 410) + Bottle("UnionH11", 420) + Item("UnionT11", 415, "tool.json", "Clamp 0 0.2 0 0.05", "Base 0 1 0 0.05") +
+                    "event UnionT11 UNION_DIRECT_INTERACT {\"selfGuid\":\"UnionT11\",\"selfType\":\"clamp\",\"targetGuid\":\"UnionB11\",\"targetType\":\"mouth\"}");
+            Assert.True(Has("UnionB11", "ClampedState"));
+            lab.Run("move UnionT11 begin\nmove UnionT11 to 419.5 -1 0\nwait 0.04\nmove UnionT11 end\nwait 0.04");
+            Assert.False(Has("UnionT11", "ClampState"));
+            Assert.False(Has("UnionB11", "ClampedState"));
+        }
+
+        [Fact]
         public void Touchpad_ClampsTheSelectedPair_WhilePreDetecting()
         {
             var lab = new Lab();
