@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 using HighlightingSystem;
 using UnityEngine;
@@ -153,7 +152,7 @@ namespace VLab.Tests
         }
 
         [Fact]
-        public void LineJoint_SlidesAlongItsAxis_TakesNewLimits_AndIsClearedByPointType()
+        public void LineJoint_SlidesAlongItsAxis_AndIsClearedByPointType()
         {
             var lab = new Lab();
             lab.Run(Bottle("UnionB5", 460) + Item("UnionS5", 463, "slider.json", "Tip 0 0 0 0.1") +
@@ -164,11 +163,6 @@ namespace VLab.Tests
 
             lab.Run("move UnionS5 begin\nwait 0.04\nmove UnionS5 to 460.8 0.3 0.2\nmove UnionS5 end\nwait 0.04");
             AssertNear(new Vector3(460.8f, 0.1f, 0), Pos("UnionS5"));
-
-            lab.Run("event UnionS5 LINE_CONSTRAINT_LIMIT {\"Type\":\"slide\",\"constraintLimit\":{\"min\":-0.2,\"max\":0.2}}");
-            var state = Lab.Actor("UnionS5").GetState("LineJointedState");
-            var config = state.GetType().GetField("_actionConfig", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(state);
-            Assert.Equal(new[] { -0.2f, 0.2f }, ((LineJointActionData)config).constraintLimit);
 
             lab.Run("event UnionB5 UNION_CLEAR_JOINT_STATE {\"pointType\":\"rail\"}\nwait 0.04");
             Assert.False(Has("UnionB5", "LineJointState"));
@@ -194,6 +188,22 @@ namespace VLab.Tests
             AssertNear(new Vector3(406.2f, 0.1f, 0.2f), Pos("UnionP10"));
             Assert.True(Has("UnionP10", "PlaneJointedState"));
             Assert.False(Has("UnionR10", "ForbidDetectState"));
+        }
+
+        [Fact]
+        public void ConstraintLimitEvents_NarrowTheLiveSlide_SoThePartsEscapeAtTheNewLimits()
+        {
+            var lab = new Lab();
+            lab.Run(Bottle("UnionB12", 430) + Item("UnionS12", 433, "slider.json", "Tip 0 0 0 0.1") + Item("UnionP12", 436, "plate.json") +
+                    "move UnionS12 begin\nmove UnionS12 to 430.58 0.05 0\nwait 0.04\nmove UnionS12 end\nwait 0.04\n" +
+                    "move UnionP12 begin\nmove UnionP12 to 429.5 0.1 0\nwait 0.04\nmove UnionP12 end\nwait 0.04\n" +
+                    "event UnionS12 LINE_CONSTRAINT_LIMIT {\"Type\":\"slide\",\"constraintLimit\":{\"min\":-0.2,\"max\":0.2}}\n" +
+                    "event UnionP12 PLANE_CONSTRAINT_LIMIT {\"Type\":\"base\",\"constraintLimit\":{\"a\":-0.1,\"b\":0.1,\"c\":0,\"d\":0,\"e\":-0.1,\"f\":0.1}}");
+            Assert.True(Has("UnionB12", "PlaneJointState"));
+            lab.Run("move UnionS12 begin\nwait 0.04\nmove UnionS12 to 430.8 0.1 0\nmove UnionS12 end\n" +
+                    "move UnionP12 begin\nwait 0.04\nmove UnionP12 to 429.7 0.1 0.2\nmove UnionP12 end\nwait 0.04");
+            Assert.False(Has("UnionB12", "LineJointState"));
+            Assert.False(Has("UnionB12", "PlaneJointState"));
         }
 
         [Fact]
