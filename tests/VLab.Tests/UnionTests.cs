@@ -265,6 +265,26 @@ namespace VLab.Tests
         }
 
         [Fact]
+        public void Clamp_TakesASlidPartOffItsLineOrPlaneJoint_DirectlyOrByTouchpad()
+        {
+            var lab = new Lab();
+            lab.Run(Bottle("UnionB13", 440) + Item("UnionS13", 443, "slider.json", "Tip 0 0 0 0.1") + Item("UnionP13", 446, "plate.json") +
+                    Item("UnionT13", 449, "tool.json", "Clamp 0 0.2 0 0.05") + Item("UnionU13", 452, "tool.json", "Clamp 0 0.2 0 0.05") +
+                    "move UnionS13 begin\nmove UnionS13 to 440.58 0.05 0\nwait 0.04\nmove UnionS13 end\nwait 0.04\n" +
+                    "move UnionP13 begin\nmove UnionP13 to 439.5 0.1 0\nwait 0.04\nmove UnionP13 end\nwait 0.04\n" +
+                    "event UnionT13 UNION_DIRECT_INTERACT {\"selfGuid\":\"UnionT13\",\"selfType\":\"clamp\",\"targetGuid\":\"UnionS13\",\"targetType\":\"slide\"}");
+            Assert.True(Has("UnionS13", "ClampedState"));
+            Assert.False(Has("UnionS13", "ForbidDetectState"));
+            Assert.False(Has("UnionB13", "LineJointState"));
+
+            lab.Run("move UnionU13 begin\nmove UnionU13 to 439.5 -0.1 0\nwait 0.04\nkey touchpad down");
+            Assert.True(Has("UnionP13", "ClampedState"));
+            Assert.False(Has("UnionP13", "PlaneJointedState"));
+            Assert.False(Has("UnionB13", "PlaneJointState"));
+            lab.Run("key touchpad up\nmove UnionU13 end\nwait 0.04");
+        }
+
+        [Fact]
         public void Touchpad_ClampsTheSelectedPair_WhilePreDetecting()
         {
             var lab = new Lab();

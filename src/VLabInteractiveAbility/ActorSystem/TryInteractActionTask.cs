@@ -78,7 +78,7 @@ namespace VLabInteractiveAbility.ActorSystem{
                 context.data=res;
                 // Any joint on the clamped actor is removed before clamping, so the actor is never
                 // jointed and clamped at once.
-                ActorExtension.RemoveState<JointedState>(clamped, context);
+                clamped.RemoveState(state => state is IJointedState, context);
                 ActorExtension.AddState<ClampState>(root, context);
             }else if(action.Equals("clampContainer")){
                 if (VLabGeneralAbility.PlatformUtl.IsPSVR())

@@ -28,7 +28,7 @@ namespace VLabInteractiveAbility.ActorSystem{
                 IActor root=pair.detector.actor;
                 IActor clamped=pair.detected.actor;
                 context.select=clamped;
-                ActorExtension.RemoveState<JointedState>(clamped, context);
+                clamped.RemoveState(state => state is IJointedState, context);
                 ActorExtension.AddState<ClampState>(root, context);
             }else if(action.Equals("clampContainer")){
                 ActorExtension.RemoveState<PreDetectorState>(actor);
