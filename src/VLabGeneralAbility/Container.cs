@@ -46,6 +46,7 @@ namespace VLabGeneralAbility
         private EventEmitter _event = new EventEmitter();
 
         Vector3 LiquidPosition;
+        Quaternion LiquidRotation;
         public int ScoopType { get { return _scoopType; } set { _scoopType = value; } }
         private bool _initLiquidFlag = false;
         Quaternion lastRotate;
@@ -69,6 +70,7 @@ namespace VLabGeneralAbility
             {
                 LiquidTransform = comp.transform;
                 LiquidPosition = LiquidTransform.position;
+                LiquidRotation = LiquidTransform.rotation;
                 _liquid = comp;
                 _initLiquidFlag = true;
                 CalculateTopAndBottom();
@@ -107,11 +109,12 @@ namespace VLabGeneralAbility
             if (_initLiquidFlag)
             {
                 // Mesh extremes are cached in world space, so they are recalculated only when the
-                // liquid object has moved.
-                if (LiquidPosition != LiquidTransform.position)
+                // liquid object has moved or turned.
+                if (LiquidPosition != LiquidTransform.position || LiquidRotation != LiquidTransform.rotation)
                 {
                     CalculateTopAndBottom();
                     LiquidPosition = LiquidTransform.position;
+                    LiquidRotation = LiquidTransform.rotation;
                 }
                 UpdateWaterLevel();
             }
@@ -180,8 +183,6 @@ namespace VLabGeneralAbility
             // World up expressed in mesh space, so vertex heights are measured along gravity
             // whatever the tilt.
             Vector3 up = LiquidTransform.InverseTransformDirection(Vector3.up);
-            // Recalculated only on position change, so after a tilt alone _topPos and _bottomPos
-            // still come from the earlier pose.
             GetMeshTopBottomVertexs(mesh, up, out topVert, out bottomVert);
             _topPos = LiquidTransform.TransformPoint(topVert);
             _bottomPos = LiquidTransform.TransformPoint(bottomVert);

@@ -65,6 +65,10 @@ namespace VLab.Tests
             Assert.Equal("ChemABottom", a.GetBottom().name);
             Assert.Equal("ChemAMouth", a.GetPourTransform().name);
             Assert.Equal("ChemABottom", a.GetPouredTransform().name);
+
+            // A 45 degree tilt in place: the surface of the 0.4 full cube is measured anew.
+            lab.Run("call ChemA UnityEngine.Transform.RotateAround 100,0,0 0,0,1 45\nwait 0.1");
+            Assert.Equal(-0.1414f, levels.Last(), 3);
         }
 
         [Fact]
