@@ -108,17 +108,16 @@ namespace VLabGeneralAbility
             else if(PhenomenonType.Smoke == data.phenType)
             {
                 Dictionary<string, string> param = new Dictionary<string, string>();
-                // If both solids are present, the second Add throws on the duplicate
-                // "SmokeAmountParams" key.
+                // If both solids are present, the later one's value stands.
                 foreach(string item in data.relatedMatterPhyTypes)
                 {
                     if (item.Equals("FeCl3Solid"))
                     {
-                        param.Add("SmokeAmountParams", "铁丝");
+                        param["SmokeAmountParams"] = "铁丝";
                     }
                     if (item.Equals("CuCl2Solid"))
                     {
-                        param.Add("SmokeAmountParams", "铜丝");
+                        param["SmokeAmountParams"] = "铜丝";
                     }
                 }        
                 string path = _container.GetChemistryContainer().GetContainerProperty("YanWuPath");

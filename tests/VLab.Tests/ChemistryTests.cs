@@ -78,7 +78,7 @@ namespace VLab.Tests
             lab.Run(Vessel("ChemP", 110) + "drug ChemP 7 50 liquid\ndrug ChemP 20 5 gas\nwait 0.1");
             var chem = Chem("ChemP");
             var fire = chem.RaisePhenomenon("SurfaceFire", 0);
-            var smoke = chem.RaisePhenomenon("Smoke", 0, "FeCl3Solid");
+            var smoke = chem.RaisePhenomenon("Smoke", 0, "FeCl3Solid,CuCl2Solid");
             chem.RaisePhenomenon("AlcoholBurnPhenomenon", 0);
             chem.RaisePhenomenon("MgCl2DehydratingPhenomenon", 0);
             chem.RaisePhenomenon("Boiling", 3);
@@ -86,7 +86,7 @@ namespace VLab.Tests
             lab.Run("drug ChemP 7 30 liquid\nwait 0.1");
 
             Assert.NotNull(Effect("ChemPMouth", AttachPhenomenonType.FireEffect));
-            Assert.Equal("铁丝", Effect("ChemPBottom", AttachPhenomenonType.SmokeEffect).Params()["SmokeAmountParams"]);
+            Assert.Equal("铜丝", Effect("ChemPBottom", AttachPhenomenonType.SmokeEffect).Params()["SmokeAmountParams"]);
             Assert.Equal("Defaut", Effect("ChemPBottom", AttachPhenomenonType.FogEffect).Params()["FogParams"]);
             Assert.NotNull(Effect("ChemPLiquid", AttachPhenomenonType.MeshEffect));
             var liquid = Effect("ChemPLiquid", AttachPhenomenonType.LiquidParticleEffect);
