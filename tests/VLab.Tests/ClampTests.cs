@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using HighlightingSystem;
 using UnityEngine;
@@ -84,7 +86,20 @@ namespace VLab.Tests
         {
             var lab = Tweezers("ClampDc", 220);
             var tw = Lab.Actor("ClampDc");
-            lab.Run("event ClampDc DIRECT_CLAMP_EVENT {\"targetUid\":\"NoSuchItem\"}");
+            var console = Console.Out;
+            var log = new StringWriter();
+            Console.SetOut(log);
+            try
+            {
+                lab.Run("event ClampDc DIRECT_CLAMP_EVENT {\"targetUid\":\"NoSuchItem\"}");
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            // An unknown guid gives no actor: the caller warns and nothing throws.
+            Assert.Contains("DirectClamp, GetActorByGuId fail, targetUid = NoSuchItem", log.ToString());
+            Assert.DoesNotContain("error:", lab.Output);
             Assert.False(tw.HasState("ClampState"));
             lab.Run("event ClampDc DIRECT_CLAMP_EVENT {\"targetUid\":\"ClampDcItem\"}");
             Assert.True(tw.HasState("ClampState"));

@@ -87,10 +87,9 @@ namespace VLabInteractiveAbility.ActorSystem
         /// </summary>
         public static IActor GetActorByGuId(string guid)
         {
-            // A guid not found in the scene passes null on to GetActor, which would throw.
             var sceneMgr = DependencyInjection.Container.Resolve<IVLabSceneMgr>();
             var go = sceneMgr.GetObjectByGuid(guid);
-            return GetActor(go);
+            return go ? GetActor(go) : null;
         }
 
         /// <summary>
