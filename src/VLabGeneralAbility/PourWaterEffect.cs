@@ -194,9 +194,9 @@ namespace VLabGeneralAbility
         }
         void OnDisable()
         {
-            // Stops the drip when disabled; pouring stays true, so the next spill point will not
-            // re-fire onStartPour.
+            // Stops the drip when disabled; the next spill point starts it again.
             DripEnd();
+            pouring = false;
         }
         void OnDrawGizmos()
         {

@@ -103,6 +103,10 @@ namespace VLab.Tests
             lab.Run("open PourABeaker false\nwait 0.06");
             Assert.Equal(poured, Volume("PourABeaker", 7), 3);
             Assert.True(Volume("PourAFlask") + poured < 9.9);
+
+            // Closed and opened again while still tipped: the drip shows again.
+            lab.Run("open PourAFlask false\nwait 0.04\nopen PourAFlask true\nwait 0.04");
+            Assert.True(Lab.Object("PourAFlask").transform.Find("PourAFlaskLiquid/Dirp_VR_Water(Clone)").gameObject.activeSelf);
         }
 
         // A dropper holding 1 of drug 9 and a bottle holding 20 of it, `y` apart from other scenes.
