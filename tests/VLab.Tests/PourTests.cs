@@ -223,6 +223,15 @@ namespace VLab.Tests
         }
 
         [Fact]
+        public void Drip_FallsToTheNearestSurface_ThoughAWideShelfHasItsPivotFarAway()
+        {
+            // The spout ends at (529.95, 51, 0): a shelf top 0.19 below it, a cup top 0.45 below.
+            DirpScene("PourS", 50, "object PourSShelf at 532 50.8 0 size 5 0.02 1\nobject PourSCup at 529.95 50.5 0 size 0.2 0.1 0.2\n");
+            var drip = Lab.Object("PourSLamp").transform.Find("PourSSpout/Dirp_VR_Water(Clone)").GetComponent<ParticleSystem>();
+            Assert.Equal(0.038f, drip.gravityModifier, 3);
+        }
+
+        [Fact]
         public void Drip_OnAnythingElse_BurnsTheLampOnlyWithDirpHuoBurn()
         {
             var lab = DirpScene("PourB", 45, "object PourBTable at 530 45.3 0 size 0.2 0.2 0.2\nlisten PourBLamp DIRP_HUO_POSITION\n");
