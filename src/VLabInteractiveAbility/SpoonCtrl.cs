@@ -39,7 +39,7 @@ namespace VLabInteractiveAbility
         {
             private float _min;
             private float _max = 10f;
-            private float _value;
+            private float _value = 5f;
 
             public float Step { get; set; } = 0.1f;
 

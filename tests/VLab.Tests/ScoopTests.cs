@@ -119,6 +119,16 @@ namespace VLab.Tests
         }
 
         [Fact]
+        public void FreshSpoon_TakesTheDialStartOfFive_FromAContainerOfFiveToTen()
+        {
+            var lab = new Lab();
+            lab.Run(Vessel("ScoopFreshJar", "635", "ContainerScoop", "1", "8") + Spoon("ScoopFreshSpoon", "635") +
+                    Drop("ScoopFreshSpoon", "635", "0.15") + "wait 8");
+            Assert.Equal(5, Solid("ScoopFreshSpoon"), 3);
+            Assert.Equal(3, Solid("ScoopFreshJar"), 3);
+        }
+
+        [Fact]
         public void ClosedOrEmptyContainer_GivesNoScoop()
         {
             var lab = new Lab();
