@@ -87,6 +87,22 @@ namespace VLab.Tests
         }
 
         [Fact]
+        public void SurfacePlaceholder_TakesNothing_AndLetsTheDistanceChildGoOnDestroy()
+        {
+            var lab = new Lab();
+            lab.Run(Holder("AdsPhRack", "870", "SURFACE", "{\"AdsPhTube\":1}") + "call AdsPhRack ParentAdsorb.Init DISTANCE {\"AdsPhTube\":1}\n" +
+                    Child("AdsPhTube", "873", "[\"AdsPhRack\"] 0,0,0 1") + "call AdsPhRack ParentAdsorb.Load {\"AdsPhTube\":\"\"} SURFACE\n" +
+                    "call AdsPhRack ParentAdsorb.Load {\"AdsPhTube\":\"\"} DISTANCE\ncall - AdsorbObj.IsAdsorbRelation AdsPhRack AdsPhTube\n" +
+                    "call AdsPhRack ParentAdsorb.WillDestroy");
+            var output = lab.Output.Replace("\r", "");
+            Assert.DoesNotContain("error", output);
+            Assert.Contains("snap AdsPhTube, AdsPhRack, DISTANCE, True", output);
+            Assert.DoesNotContain("snap AdsPhTube, AdsPhRack, SURFACE", output);
+            Assert.Contains("IsAdsorbRelation: True\nfree AdsPhTube, AdsPhRack, DISTANCE, False, \n", output);
+            Assert.Null(Lab.Object("AdsPhTube").GetComponent<ChildAdsorb>().parent);
+        }
+
+        [Fact]
         public void Load_SnapsASavedChildByItsPath_AsALoad()
         {
             var lab = new Lab();
