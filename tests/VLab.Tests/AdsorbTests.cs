@@ -165,6 +165,17 @@ namespace VLab.Tests
         }
 
         [Fact]
+        public void StackingBlock_HolderAndChildOfOneName_SnapsOntoTheOtherNotItself()
+        {
+            var lab = new Lab();
+            lab.Run(Child("AdsStA", "990", "[\"AdsStBlock\"] 0,0,0 1") + "component AdsStA ParentAdsorb\ncall AdsStA ParentAdsorb.Create 1 AdsStA AdsStBlock\n" +
+                    "call AdsStA ParentAdsorb.Init DISTANCE {\"AdsStA\":1}\n" + Holder("AdsStB", "990.8", "DISTANCE", "{\"AdsStA\":1}").Replace("1 AdsStB AdsStB", "1 AdsStB AdsStBlock") +
+                    "call AdsStA ChildAdsorb.ChildDetecting true\ncall AdsStA ChildAdsorb.ChildDetecting false");
+            Assert.DoesNotContain("AdsStA, AdsStA", lab.Output);
+            Assert.Equal(990.8f, X("AdsStA"), 3);
+        }
+
+        [Fact]
         public void SurfaceRegisteredFirst_LeavesPriorityAndSnapToTheOtherType()
         {
             var lab = new Lab();

@@ -182,9 +182,8 @@ namespace VLabGeneralAbility.Adsorb
             adsorbList = new List<AdsorbObj>();
             for (int i = 0, j = _pas.Length; i != j; i++)
             {
-                // Unlike the view child, this does not leave out the object itself or
-                // non-ParentAdsorb entries.
-                if (parentSettings.Contains(_pas[i].AdsorbName))
+                // Unlike the view child, this does not leave out non-ParentAdsorb entries.
+                if (parentSettings.Contains(_pas[i].AdsorbName) && _pas[i].gameObject != thisChild.gameObject)
                 {
                     if (!adsorbList.Contains(_pas[i]))
                     {
