@@ -114,14 +114,20 @@ namespace VLab.Tests
         }
 
         [Fact]
-        public void Drag_MovesTheObjectUnderThePointerOnTheZ0Plane()
+        public void Drag_MovesTheObjectWithThePointerOnTheZ0Plane_KeepingItsDepth()
         {
             var lab = new Lab();
-            lab.Run("object DragCube at 0 0 0\nability DragCube Drag\ndrag DragCube begin\ndrag DragCube to 1.5 2 0\ndrag DragCube end");
+            lab.Run("object DragCube at 0 0 0\nability DragCube Drag\ndrag DragCube begin\ndrag DragCube to 1.5 2 0\ndrag DragCube end\n" +
+                    "object DragDeep at 0 1 2\nability DragDeep Drag\ndrag DragDeep begin\ndrag DragDeep to 1 1 2\ndrag DragDeep end");
             var pos = Lab.Object("DragCube").transform.position;
             Assert.Equal(1.5f, pos.x, 3);
             Assert.Equal(2f, pos.y, 3);
             Assert.Equal(0f, pos.z, 3);
+            // The pointer moves on z = 0, 10/12 as far as over the cube 12 from the camera.
+            pos = Lab.Object("DragDeep").transform.position;
+            Assert.Equal(10f / 12f, pos.x, 3);
+            Assert.Equal(1f, pos.y, 3);
+            Assert.Equal(2f, pos.z, 3);
         }
     }
 }
