@@ -137,7 +137,7 @@ namespace LabHost
                 else if (w[i] == "under") { go.transform.SetParent(Find(w[i + 1]).transform, false); i += 1; }
             }
             // A grabbable lab item carries a move component; a part made under another has none.
-            if (go.transform.parent == null) SRPerformanceFacade.AddMovable(go);
+            if (go.transform.parent == null) go.AddComponent<SRMovePerformance>();
             _scene.Register(w[1], go);
             _out.WriteLine($"object {w[1]} at {go.transform.position}");
         }
