@@ -305,6 +305,7 @@ namespace ASEVLabChemistryContainer
         /// <summary>
         /// Stand-in only: starts a phenomenon of the named PhenomenonType involving everything here.
         /// value is the boiling strength or bubble amount; related lists matter names, comma separated.
+        /// Sends Create and returns the new phenID.
         /// </summary>
         public string RaisePhenomenon(string phenType, double value, string related = null)
         {
@@ -330,16 +331,7 @@ namespace ASEVLabChemistryContainer
             {
                 phen.phenDesc = new BubbleData { amount = (float)value, relatedMatters = matters.ToArray() };
             }
-            return RaisePhenomenon(phen);
-        }
-
-        /// <summary>Stand-in only: sends Create for this phenomenon (a new phenID if it has none); returns its phenID.</summary>
-        public string RaisePhenomenon(DrugPhenomenon phen)
-        {
-            if (string.IsNullOrEmpty(phen.phenID))
-            {
-                phen.phenID = "Phen" + (++_lastPhenId);
-            }
+            phen.phenID = "Phen" + (++_lastPhenId);
             phen.phenState = PhenomenonState.Create;
             _phenomena[phen.phenID] = phen;
             SendPhenomenon(phen);

@@ -10,9 +10,6 @@ namespace VLabEntityLinkModule
 
         private readonly List<KeyValuePair<GameObject, GameObject>> _links = new List<KeyValuePair<GameObject, GameObject>>();
 
-        // Stand-in only: the links kept, as (parent, child) pairs.
-        public IReadOnlyList<KeyValuePair<GameObject, GameObject>> Links => _links;
-
         public void AddEntityLink(GameObject parent, GameObject child)
         {
             _links.Add(new KeyValuePair<GameObject, GameObject>(parent, child));

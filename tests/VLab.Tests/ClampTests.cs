@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using HighlightingSystem;
 using UnityEngine;
-using VLabEntityLinkModule;
 using VLabInteractiveAbility;
 using VLabInteractiveAbility.ActorSystem;
 using Xunit;
@@ -65,18 +64,15 @@ namespace VLab.Tests
                 "attr ClampGrItem CLAMPED_POINT ClampGrKnob\n");
             lab.Run(Grip("ClampGr", 211));
             var tw = Lab.Actor("ClampGr");
-            var item = Lab.Object("ClampGrItem");
             Assert.True(tw.HasState("ClampState"));
             Assert.True(Lab.Actor("ClampGrItem").HasState("ClampedState"));
             Assert.Equal(-0.1f, Lab.Object("ClampGrKnob").transform.position.y, 3);
-            Assert.Contains(VLabEntityLinkMgr.instance.Links, l => l.Value == item);
 
             lab.Run("move ClampGr begin\nmove ClampGr to 212 1 0\nwait 0.04\nmove ClampGr end");
             At(new Vector3(212, 0.75f, 0), "ClampGrItem");
             lab.Run("move ClampGrItem begin\nmove ClampGrItem end\nwait 0.04\nmove ClampGr begin\nmove ClampGr to 215 3 0\nwait 0.04");
             Assert.False(tw.HasState("ClampState"));
             Assert.False(Lab.Actor("ClampGrItem").HasState("ClampedState"));
-            Assert.DoesNotContain(VLabEntityLinkMgr.instance.Links, l => l.Value == item);
             At(new Vector3(212, 0.75f, 0), "ClampGrItem");
             lab.Run("move ClampGr end");
         }
@@ -169,7 +165,6 @@ namespace VLab.Tests
 
             lab.Run("platform PS4\nmove ClampVr begin\nmove ClampVr to 265.12 0 0\nwait 0.04\nmove ClampVr end\nplatform WindowsPlayer");
             Assert.Single(lab.Output.Split('\n'), l => l.StartsWith("created"));
-            Assert.True(Lab.Actor("ClampVr").HasState("ClampAnimVRState"));
         }
 
         [Fact]

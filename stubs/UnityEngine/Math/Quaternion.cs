@@ -5,7 +5,7 @@ using System.Globalization;
 namespace UnityEngine
 {
     // Left-handed like Unity; Euler angles apply Z, then X, then Y. A zero quaternion (the
-    // default value) acts as identity wherever it rotates or is combined.
+    // default value) leaves a point as it is, and a transform set to it takes identity.
     [Serializable]
     public struct Quaternion : IEquatable<Quaternion>
     {
@@ -100,8 +100,6 @@ namespace UnityEngine
 
         public static Quaternion Inverse(Quaternion rotation)
         {
-            if (IsZero(rotation))
-                return identity;
             float n = Dot(rotation, rotation);
             return new Quaternion(-rotation.x / n, -rotation.y / n, -rotation.z / n, rotation.w / n);
         }
@@ -165,10 +163,6 @@ namespace UnityEngine
 
         public static Quaternion operator *(Quaternion lhs, Quaternion rhs)
         {
-            if (IsZero(lhs))
-                return IsZero(rhs) ? identity : rhs;
-            if (IsZero(rhs))
-                return lhs;
             return new Quaternion(
                 lhs.w * rhs.x + lhs.x * rhs.w + lhs.y * rhs.z - lhs.z * rhs.y,
                 lhs.w * rhs.y + lhs.y * rhs.w + lhs.z * rhs.x - lhs.x * rhs.z,
