@@ -14,14 +14,5 @@ namespace VLabGeneralAbility
         {
             get { return startTime + duration; }
         }
-
-        void Awake()
-        {
-            // The droplet is thrown by force, so it needs a body.
-            if (!GetComponent<Rigidbody>())
-            {
-                gameObject.AddComponent<Rigidbody>();
-            }
-        }
     }
 }
