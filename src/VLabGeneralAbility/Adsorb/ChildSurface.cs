@@ -15,14 +15,12 @@ namespace VLabGeneralAbility.Adsorb
             type = AdsorbObj.AdsorbType.SURFACE;
         }
 
-        private List<string> _parentSetting = new List<string>();
-
         /// <summary>
         /// Always empty, so a surface child matches no parent names.
         /// </summary>
         public List<string> GetParentSetting
         {
-            get { return _parentSetting; }
+            get { return new List<string>(); }
         }
 
         public void DisPreAdsorbEnd(AdsorbObj _pa)
