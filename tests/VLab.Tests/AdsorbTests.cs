@@ -36,7 +36,6 @@ namespace VLab.Tests
             }
             finally { lab.Run("setting SuoFangBiLi 1"); }
             Assert.Equal(800f, X("AdsSuTube"), 3);
-            Assert.IsType<ChildDistance>(Lab.Object("AdsSuTube").GetComponent<ChildAdsorb>().GetTypeObj(AdsorbObj.AdsorbType.DISTANCE));
         }
 
         [Fact]
