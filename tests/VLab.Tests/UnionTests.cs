@@ -33,6 +33,12 @@ namespace VLab.Tests
         private static string Bottle(string name, float x) => $"object {name} at {x} 0 0\ncomponent {name} Highlighter\n" +
             Parts(name, "bottle.json", "Mouth 0 0.5 0 0.1", "Rail 0.5 0 0 0.1", "Plate -0.5 0 0 0.1");
 
+        // Bottle UnionB+N at X with slider UnionS+N slid onto its rail and plate UnionP+N onto its plate point.
+        private static string Slid(int n, float x) =>
+            Bottle($"UnionB{n}", x) + Item($"UnionS{n}", x + 3, "slider.json", "Tip 0 0 0 0.1") + Item($"UnionP{n}", x + 6, "plate.json") +
+            $"move UnionS{n} begin\nmove UnionS{n} to {x + 0.58f} 0.05 0\nwait 0.04\nmove UnionS{n} end\nwait 0.04\n" +
+            $"move UnionP{n} begin\nmove UnionP{n} to {x - 0.5f} 0.1 0\nwait 0.04\nmove UnionP{n} end\nwait 0.04\n";
+
         private static string Cap(string name, float x) => Item(name, x, "cap.json", "Tip 0 -0.1 0 0.1");
 
         private static Vector3 Pos(string name) => Lab.Object(name).transform.position;
@@ -194,9 +200,7 @@ namespace VLab.Tests
         public void ConstraintLimitEvents_NarrowTheLiveSlide_SoThePartsEscapeAtTheNewLimits()
         {
             var lab = new Lab();
-            lab.Run(Bottle("UnionB12", 430) + Item("UnionS12", 433, "slider.json", "Tip 0 0 0 0.1") + Item("UnionP12", 436, "plate.json") +
-                    "move UnionS12 begin\nmove UnionS12 to 430.58 0.05 0\nwait 0.04\nmove UnionS12 end\nwait 0.04\n" +
-                    "move UnionP12 begin\nmove UnionP12 to 429.5 0.1 0\nwait 0.04\nmove UnionP12 end\nwait 0.04\n" +
+            lab.Run(Slid(12, 430) +
                     "event UnionS12 LINE_CONSTRAINT_LIMIT {\"Type\":\"slide\",\"constraintLimit\":{\"min\":-0.2,\"max\":0.2}}\n" +
                     "event UnionP12 PLANE_CONSTRAINT_LIMIT {\"Type\":\"base\",\"constraintLimit\":{\"a\":-0.1,\"b\":0.1,\"c\":0,\"d\":0,\"e\":-0.1,\"f\":0.1}}");
             Assert.True(Has("UnionB12", "PlaneJointState"));
@@ -268,10 +272,7 @@ namespace VLab.Tests
         public void Clamp_TakesASlidPartOffItsLineOrPlaneJoint_DirectlyOrByTouchpad()
         {
             var lab = new Lab();
-            lab.Run(Bottle("UnionB13", 440) + Item("UnionS13", 443, "slider.json", "Tip 0 0 0 0.1") + Item("UnionP13", 446, "plate.json") +
-                    Item("UnionT13", 449, "tool.json", "Clamp 0 0.2 0 0.05") + Item("UnionU13", 452, "tool.json", "Clamp 0 0.2 0 0.05") +
-                    "move UnionS13 begin\nmove UnionS13 to 440.58 0.05 0\nwait 0.04\nmove UnionS13 end\nwait 0.04\n" +
-                    "move UnionP13 begin\nmove UnionP13 to 439.5 0.1 0\nwait 0.04\nmove UnionP13 end\nwait 0.04\n" +
+            lab.Run(Item("UnionT13", 449, "tool.json", "Clamp 0 0.2 0 0.05") + Item("UnionU13", 452, "tool.json", "Clamp 0 0.2 0 0.05") + Slid(13, 440) +
                     "event UnionT13 UNION_DIRECT_INTERACT {\"selfGuid\":\"UnionT13\",\"selfType\":\"clamp\",\"targetGuid\":\"UnionS13\",\"targetType\":\"slide\"}");
             Assert.True(Has("UnionS13", "ClampedState"));
             Assert.False(Has("UnionS13", "ForbidDetectState"));
