@@ -58,6 +58,23 @@ namespace VLab.Tests
             Assert.False(actor.RemoveState(forbid));
         }
 
+        private class AddsOnEvent : State
+        {
+            public override void OnEvent(string eventName, object eventData) => owner.AddState<ForbidDetectState>();
+        }
+
+        [Fact]
+        public void StateEvent_ReachesEveryPendingState_WhenAHandlerAddsAState()
+        {
+            new Lab().Run("object EventCube at 62 0 0");
+            var actor = AddActor("EventCube");
+            var p = new StateCreateParams { owner = actor, name = "AddsOnEvent" };
+            actor.AddState(new AddsOnEvent(), p, null);
+            actor.AddState(new AddsOnEvent(), p, null);
+            actor.EmitStateEvent("OnBeginDrag", null);
+            Assert.Equal(2, actor.CountState<ForbidDetectState>());
+        }
+
         [Fact]
         public void LinksCount_AndAttributesConvert()
         {

@@ -156,6 +156,18 @@ namespace VLab.Tests
         }
 
         [Fact]
+        public void ClampAnimEndedHalfway_StopsMoving_AndEmitsNothing()
+        {
+            var lab = Tweezers("ClampHw", 280, Beaker("ClampHwCup", 285, true));
+            lab.Run("move ClampHw begin\nmove ClampHw to 285 0.4 0\nwait 0.04\nmove ClampHw end\nwait 0.5\nevent ClampHwCup CLEAR_ALL_STATUS\nwait 0.04");
+            Assert.False(Lab.Actor("ClampHw").HasState("ClampAnimState"));
+            var pos = Lab.Object("ClampHw").transform.position;
+            lab.Run("wait 3");
+            Assert.Equal(pos, Lab.Object("ClampHw").transform.position);
+            Assert.DoesNotContain("created", lab.Output);
+        }
+
+        [Fact]
         public void OnPS4_ReleaseInsideTheContainer_EmitsAtOnce_OutsideNot()
         {
             var lab = Tweezers("ClampVr", 260, Beaker("ClampVrCup", 265, true));

@@ -70,6 +70,18 @@ namespace VLab.Tests
         }
 
         [Fact]
+        public void Rub_ClearedPartway_StopsTheStrokes_AndUnmarksTheSample()
+        {
+            var lab = Rub("RubC", 706, "attr RubCPestle RUBTYPE 1\nattr RubCPestle RubSpeed 100");
+            lab.Run("move RubCPestle end\nwait 0.5\nevent RubCPestle CLEAR_ALL_STATUS\nwait 0.1");
+            var pos = Lab.Object("RubCPestle").transform.position;
+            lab.Run("wait 2.5");
+            Assert.Equal(pos, Lab.Object("RubCPestle").transform.position);
+            Assert.DoesNotContain("FINISH_RUBACTION", lab.Output);
+            Assert.False(Has("RubCSample", "RubedState"));
+        }
+
+        [Fact]
         public void Rub_OtherType_DropsTheHighlight_AndDoesNotRub()
         {
             var lab = Rub("RubB", 703, "attr RubBPestle RUBTYPE 2\nattr RubBPestle RubSpeed 100");
@@ -180,6 +192,23 @@ namespace VLab.Tests
             Assert.DoesNotContain("STIR_SUCCESS_EVENT", lab.Output);
             Assert.False(Lab.Actor("StirBRod").HasState(6002));
             lab.Run("move StirBRod end");
+        }
+
+        [Fact]
+        public void Stir_StatesAddedByName_StirAndWaitTheirDefaultTime()
+        {
+            var lab = new Lab();
+            lab.Run($"object StirCBeaker at 735 0 0 size 0.4 0.4 0.4\nobject StirMouth at 0 0.2 0 size 0.3 0.05 0.3 under StirCBeaker\n" +
+                    $"attr StirCBeaker INTERACT_CONFIG_PATH {Data("stir-beaker.json")}\nability StirCBeaker UnionInteract\n" +
+                    "object StirCRod at 735 0.3 0 size 0.02 0.3 0.02\nattr StirCRod LUA_OBJECT_UUID StirCRod\nmove StirCRod begin\n" +
+                    "object StirDRod at 738 0 0\nattr StirDRod LUA_OBJECT_UUID StirDRod\nlisten StirDRod STIR_SUCCESS_EVENT");
+            Lab.Actor("StirCRod").AddState("StirState", null);
+            Lab.Actor("StirDRod").AddState("StiringState", null);
+            lab.Run(Wiggle("StirCRod", 735, 0.3f, 4));
+            Assert.True(Lab.Actor("StirCRod").HasState(6002));
+            Assert.DoesNotContain("STIR_SUCCESS_EVENT", lab.Output);
+            lab.Run("wait 3");
+            Assert.Contains("StirDRod emits STIR_SUCCESS_EVENT", lab.Output);
         }
 
         private static Lab Wash(string p, float x, string washed, bool container)

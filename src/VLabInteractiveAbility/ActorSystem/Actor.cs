@@ -919,11 +919,12 @@ namespace VLabInteractiveAbility.ActorSystem
         }
 
         /// <summary>
-        /// Delivered to pending and live states alike, skipping those already removed.
+        /// Delivered to the pending and live states listed when it is emitted, skipping those
+        /// already removed; a state added by a handler hears the next event.
         /// </summary>
         public void EmitStateEvent(string eventName, object param)
         {
-            foreach (var state in _addStates)
+            foreach (var state in _addStates.ToArray())
             {
                 if (state.IsRemoved())
                 {

@@ -12,6 +12,7 @@ namespace VLabInteractiveAbility.ActorSystem
 	{
 		private IState link = null;
 		private IActor targetActor;
+		private Tweening.Sequence seq;
 
 		/// <summary>
 		/// Animates the owner into the target container and back. A ClampedAnimState on the target
@@ -55,7 +56,7 @@ namespace VLabInteractiveAbility.ActorSystem
 			var movetarget = SRPerformanceFacade.GetPerformance<ISRMoveComponent>(targetActor.gameObject);
 			movetarget.SetEnableCtrl (false);
 
-			Tweening.Sequence seq = Tweening.DOTween.Sequence();
+			seq = Tweening.DOTween.Sequence();
 			Quaternion pour_rot = Quaternion.LookRotation(Vector3.forward, Vector3.up);
 			Quaternion back_rot = owner.transform.rotation;
 
@@ -99,6 +100,11 @@ namespace VLabInteractiveAbility.ActorSystem
 
 			if(this.link != null) {
 				this.link.RemoveSelf ();
+			}
+
+			// Stops the animation if the state is removed partway through.
+			if (null != seq) {
+				seq.Kill ();
 			}
 		}
 

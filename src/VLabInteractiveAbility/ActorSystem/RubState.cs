@@ -12,6 +12,7 @@ namespace VLabInteractiveAbility.ActorSystem
 	{
 		//处在摩擦状态的被摩擦元器件
 		private IActor target;
+		private Sequence seq;
 		/// <summary>
 		/// Plays the rub animation of the owner against context.select. Every early exit must also
 		/// remove the RubedState it added, or the target stays marked.
@@ -126,7 +127,7 @@ namespace VLabInteractiveAbility.ActorSystem
 
 
 			//创建执行摩擦动作的队列
-			Sequence seq = DOTween.Sequence();
+			seq = DOTween.Sequence();
 			//第一步：让元器件转正
 			seq.Append (owner.gameObject.transform.DOLocalRotate(rotateStartAngle, 0.1f, RotateMode.Fast));
 			//第二步：移动到开始摩擦的位置
@@ -157,7 +158,12 @@ namespace VLabInteractiveAbility.ActorSystem
 		public override void OnRemove (Context context)
 		{
 			base.OnRemove (context);
-			
+			// Stops the rub if the state is removed partway through, and unmarks the target as
+			// the end of the rub does.
+			if (null != seq) {
+				seq.Kill ();
+				target.RemoveState ("RubedState");
+			}
 		}
 
 		/// <summary>

@@ -15,7 +15,7 @@ namespace VLabInteractiveAbility.ActorSystem
 	public class StirState:State
 	{
 		Vector3 _lastPos = Vector3.zero;
-		Context _context;
+		Context _context = new Context();
 		ConfigData _config;
 		private ActorPoint _contactPoint;
 		private Queue<TimeDistace> _queue = new Queue<TimeDistace>();

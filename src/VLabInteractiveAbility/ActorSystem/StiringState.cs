@@ -12,7 +12,8 @@ namespace VLabInteractiveAbility.ActorSystem
 	/// </summary>
 	public class StiringState:State
 	{
-		ConfigData _config;
+		// Without a config, InitConfig does not run and the 3-second default stands.
+		ConfigData _config = new ConfigData { durationTime = 3 };
 		private ActorPoint _contactPoint;
 		
 		struct ConfigData
