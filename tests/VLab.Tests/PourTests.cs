@@ -1,7 +1,9 @@
+using System.Collections.Generic;
 using System.Linq;
 using ASEVLabChemistryContainer;
 using HighlightingSystem;
 using UnityEngine;
+using VLabInteractiveAbility.ActorSystem;
 using Xunit;
 
 namespace VLab.Tests
@@ -148,6 +150,25 @@ namespace VLab.Tests
             lab.Run("event PourPDropper DropperHandAbsorb {\"targetUid\":\"PourPBottle\"}\nwait 0.02");
             Assert.True(Lab.Actor("PourPDropper").HasState(3001));
             Assert.True(Lab.Actor("PourPBottle").HasState(3002));
+        }
+
+        [Fact]
+        public void PreAbsorb_WithTwoTags_KeepsWhatOneTagFinds_AndDropsWhatNoneFind()
+        {
+            var lab = new Lab();
+            lab.Run("object PourTHost at 540 60 0\nattr PourTHost LUA_OBJECT_UUID PourTHost\n" +
+                    "object PourTItem at 540 59.8 0 size 0.1 0.1 0.1\nattr PourTItem LUA_OBJECT_UUID PourTItem\ncomponent PourTItem Highlighter");
+            Lab.Actor("PourTItem").AddTag("b");
+            PreData View() => new PreData { preCheck = PreAbsorbCheckType.ViewCheckBox, viewLocalPos = new Vector3(0, -0.2f, 0), viewHalfExtents = Vector3.one * 0.1f };
+            Lab.Actor("PourTHost").DoTask(new TryPreAbsorbTask(new Dictionary<string, PreData> { ["a"] = View(), ["b"] = View() }), null);
+            var lit = Lab.Object("PourTItem").GetComponent<Highlighter>();
+            for (int i = 0; i < 3; i++)
+            {
+                lab.Run("wait 0.02");
+                Assert.True(lit.highlighted);
+            }
+            lab.Run("move PourTItem begin\nmove PourTItem to 545 60 0\nmove PourTItem end\nwait 0.04");
+            Assert.False(lit.highlighted);
         }
 
         [Fact]

@@ -42,6 +42,20 @@ namespace VLabInteractiveAbility.ActorSystem{
 
         void Hightlight()
         {
+            // Ids already selected and still found by any tag are dropped from newSelects so they
+            // are not highlighted again; ids found by none are queued for removal.
+            foreach (var item in selects.Keys)
+            {
+                if(!newSelects.ContainsKey(item))
+                {
+                    removeSelects.Add(item);
+                }
+                else
+                {
+                    newSelects.Remove(item);
+                }
+            }
+
             foreach (var item in removeSelects)
             {
                 // Removal goes first, so an id dropped this tick is unhighlighted before newcomers
@@ -98,22 +112,6 @@ namespace VLabInteractiveAbility.ActorSystem{
                 }
                 else
                     newSelects[tmpCheck[i].GetId()] = tmpCheck[i];
-            }
-
-            // Ids already selected and still found are dropped from newSelects so they are not
-            // highlighted again; ids not found are queued for removal. This runs once per tag, so
-            // with two tags an actor found only by the second may already be queued for removal by
-            // the first.
-            foreach (var item in selects.Keys)
-            {
-                if(!newSelects.ContainsKey(item))
-                {
-                    removeSelects.Add(item);
-                }
-                else
-                {
-                    newSelects.Remove(item);
-                }
             }
         }
 

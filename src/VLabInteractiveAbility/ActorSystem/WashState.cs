@@ -22,6 +22,7 @@ namespace VLabInteractiveAbility.ActorSystem {
         private RotateAroundAction _action;
         private Sequence seq1;
         private Sequence seq2;
+        private Sequence seq3;
 
         public override bool InitConfig(JsonData config)
         {
@@ -86,9 +87,8 @@ namespace VLabInteractiveAbility.ActorSystem {
                 seq2.AppendInterval(2);
                 ///倾倒水
                 seq2.OnUpdate(OnPouring);
-                // seq3 is not stored, so OnRemove does not kill it.
                 seq2.OnComplete(() => {
-                    var seq3 = DOTween.Sequence();
+                    seq3 = DOTween.Sequence();
                     seq3.Append(owner.transform.DORotateQuaternion(new Quaternion(), 0.2f));
                     seq3.Append(owner.transform.DOMove(endPos, 1));
                     ///返回移动
@@ -118,6 +118,9 @@ namespace VLabInteractiveAbility.ActorSystem {
             
             if (null != seq2)
             seq2.Kill();
+
+            if (null != seq3)
+            seq3.Kill();
         }
 
         ///脏物容器倾倒水
