@@ -218,7 +218,11 @@ namespace VLabGeneralAbility
             if (HasPhenomenon(id) && processpr != null)
             {
                 var wrap = _data[id];
-                // Assigning over an existing processor does not dispose it.
+                // A processor that is replaced is disposed, as on delete.
+                if (wrap.processor != null && wrap.processor != processpr)
+                {
+                    wrap.processor.Dispose();
+                }
                 wrap.processor = processpr;
                 _data[id] = wrap;
             }

@@ -194,8 +194,9 @@ namespace VLabGeneralAbility
         }
         void OnDisable()
         {
-            // Stops the drip when disabled; the next spill point starts it again.
-            DripEnd();
+            // Stops the drip when disabled (there is none without a LiquidVolume); the next spill
+            // point starts it again.
+            if (dirp) DripEnd();
             pouring = false;
         }
         void OnDrawGizmos()
@@ -270,7 +271,8 @@ namespace VLabGeneralAbility
         {
             //判断射线碰撞前面的物体， 如射线没碰到， 设置三个点为射线起始点向下移动-2m的位置
             rayList.Clear();
-            // RaycastAll returns hits in no guaranteed order, hence the sort below.
+            // RaycastAll returns hits in no guaranteed order, so they are sorted before the
+            // container check, which walks them from the nearest.
             RaycastHit[] rayHitList = Physics.RaycastAll(dirp.transform.position, -Vector3.up);
             rayList.AddRange(rayHitList);
             Vector3 point = Vector3.zero;
@@ -280,6 +282,7 @@ namespace VLabGeneralAbility
             }
             else
             {
+                SortDistance(rayList, dirp.transform.position);
                 CheckContainer(rayList);
                 point = SortDistance(rayList, dirp.transform.position);
             }

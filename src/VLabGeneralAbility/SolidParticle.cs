@@ -367,7 +367,7 @@ namespace VLabGeneralAbility
 
             // Moves the drug between the two containers' "Mouth" ports before the listeners
             // switch, so the old filters are removed from the container that held the drug.
-            _transToContainer.GetChemistryContainer()?.TransBlockDrug("Mouth", container.GetChemistryContainerId(), "Mouth", _artComponentID);
+            _transToContainer?.GetChemistryContainer()?.TransBlockDrug("Mouth", container.GetChemistryContainerId(), "Mouth", _artComponentID);
 
 
             // Unregistering must happen while _transToContainer still points at the old container,

@@ -84,9 +84,9 @@ namespace VLabGeneralAbility
                 GameObject prefab = null;
                 if (Autofac.DependencyInjection.Container.Resolve<RalvoRo.LabFramework.IVLabCommon>().UseLocalResource)
                 {
-                    string fullResourceDir =  LOCAL_RESOURCE_PATH + "/" + prefabName; 
-                    // The local resource path keeps the configured name as written; the bundle
-                    // path below drops its extension.
+                    // Resources paths take no extension, so it is dropped here as for the bundle
+                    // below.
+                    string fullResourceDir =  LOCAL_RESOURCE_PATH + "/" + Path.GetFileNameWithoutExtension(prefabName); 
                     return Resources.Load(fullResourceDir) as GameObject;
                 }
 

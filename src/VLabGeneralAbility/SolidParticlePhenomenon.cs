@@ -102,7 +102,7 @@ namespace VLabGeneralAbility
             }
             else if (PhenomenonType.SurfaceFire == data.phenType) //SurfaceFire
             {
-                string path = _solidParticle.GetLinkContainer()?.GetChemistryContainer().GetContainerProperty("HuoYanPath");
+                string path = _solidParticle.GetLinkContainer()?.GetChemistryContainer()?.GetContainerProperty("HuoYanPath");
                 Dictionary<string, string> param = new Dictionary<string, string>();
                 param.Add("HuoYanChangeParams", data.relatedFormulas);
                 param.Add("HuoYanScaleParams", "0.1");
@@ -114,6 +114,7 @@ namespace VLabGeneralAbility
                 if (_chemicalEngineCreateMap.ContainsKey(phenID))
                 {
                     Debug.LogWarning(string.Format("OnPhenomenonCreate fail, phenID {0} repeated ", phenID));
+                    _agent.DestoryPhenomenon(createID);
                 }
                 else
                     _chemicalEngineCreateMap[phenID] = createID;

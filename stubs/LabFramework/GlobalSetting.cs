@@ -8,6 +8,7 @@ namespace RalvoRo.LabFramework
     {
         object GetValue(string key);
         void AddListener(string key, Action<object> listener);
+        void RemoveListener(string key, Action<object> listener);
     }
 
     public class GlobalSetting : IGlobalSetting
@@ -28,6 +29,14 @@ namespace RalvoRo.LabFramework
                 _listeners[key] = list;
             }
             list.Add(listener);
+        }
+
+        public void RemoveListener(string key, Action<object> listener)
+        {
+            if (_listeners.TryGetValue(key, out var list))
+            {
+                list.Remove(listener);
+            }
         }
 
         // Stand-in only: the host changes a setting; its listeners get the new value.

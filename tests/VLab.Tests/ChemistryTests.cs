@@ -163,6 +163,8 @@ namespace VLab.Tests
             Assert.Equal("jar-t", moved);
             Assert.Equal(2, C("ChemT").TryGetDrugAmount(), 3);
             Assert.Equal(0, C("ChemS").TryGetDrugAmount(), 3);
+            lab.Run("object ChemZinc2 at 137 0 0\ncall - SolidParticleManager.CreateSolid ChemZinc2 12 10\ncall ChemZinc2 SolidParticle.TransToContainer ChemT");
+            Assert.Equal(3, lab.Output.Split("TransToContainer: True").Length);
 
             lab.Run("call - SolidParticleManager.InitConfig\ncall - SolidParticleManager.LoadPrefab 12");
             Assert.Contains("LoadPrefab: ZincGranule", lab.Output);

@@ -101,14 +101,15 @@ namespace VLabGeneralAbility.Adsorb
             if (!effects.ContainsKey(_instanceID)) return;
             AdsorbEffect _ae = effects[_instanceID];
             // Hiding deactivates the object, so ShowEffect reactivates it before calling Show.
-            if (_ae.gameObject.activeSelf) _ae?.Hide();
+            if (_ae != null && _ae.gameObject.activeSelf) _ae.Hide();
         }
         public void ShowEffect(int _instanceID)
         {
             if (!effects.ContainsKey(_instanceID)) return;
             AdsorbEffect _ae = effects[_instanceID];
-            _ae?.gameObject.SetActive(true);
-            _ae?.Show();
+            if (_ae == null) return;
+            _ae.gameObject.SetActive(true);
+            _ae.Show();
         }
 
         public void SetAllScale(Vector3 size) {
@@ -147,9 +148,13 @@ namespace VLabGeneralAbility.Adsorb
         {
             if (effects.ContainsKey(_sourceID))
             {
-                // Reactivated before Dispose so the component can run StopCoroutine and Destroy.
-                effects[_sourceID]?.gameObject.SetActive(true);
-                effects[_sourceID]?.Dispose();
+                // Reactivated before Dispose so the component can run StopCoroutine and Destroy; an
+                // effect already destroyed with its parent is only forgotten.
+                if (effects[_sourceID] != null)
+                {
+                    effects[_sourceID].gameObject.SetActive(true);
+                    effects[_sourceID].Dispose();
+                }
                 effects.Remove(_sourceID);
             }
         }

@@ -45,7 +45,7 @@ namespace VLabGeneralAbility.Adsorb
         protected Dictionary<string, int> priorityDic;
 
         /// <summary>
-        /// Registers VIEW detection once; calling again only updates the frequency and adds another
+        /// Registers VIEW detection once; calling again only updates the frequency and keeps one
         /// scale listener.
         /// </summary>
         public virtual void Init(string[] _parents, Camera _detectCam, string _detetcTag
@@ -61,9 +61,9 @@ namespace VLabGeneralAbility.Adsorb
             }
             detectFrequency = _df;
 
-            // The listener is added on every call, so repeated Init calls register
-            // OnGlobalUISettingChange more than once.
+            // Removed first, so repeated Init calls keep OnGlobalUISettingChange listed once.
             var _gset = DependencyInjection.Container.Resolve<IGlobalSetting>();
+            _gset.RemoveListener("SuoFangBiLi", OnGlobalUISettingChange);
             _gset.AddListener("SuoFangBiLi", OnGlobalUISettingChange);
         }
 
@@ -90,6 +90,7 @@ namespace VLabGeneralAbility.Adsorb
 
             }
 
+            _gset.RemoveListener("SuoFangBiLi", OnGlobalUISettingChange);
             _gset.AddListener("SuoFangBiLi", OnGlobalUISettingChange);
 
         }
@@ -179,6 +180,7 @@ namespace VLabGeneralAbility.Adsorb
         public override void WillDestroy()
         {
             RemoveAdsorption();
+            DependencyInjection.Container.Resolve<IGlobalSetting>().RemoveListener("SuoFangBiLi", OnGlobalUISettingChange);
         }
 
         public void RemoveAdsorption()

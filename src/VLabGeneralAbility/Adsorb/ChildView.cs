@@ -244,8 +244,9 @@ namespace VLabGeneralAbility.Adsorb
             // The caller passes full sizes, and BoxCastAll expects half sizes. For example,
             // extents (2,1,2) give half sizes (1,0.5,1).
             halfExtents = _extents * 0.5f;
-            // The default parameter is an all-zero quaternion, not Quaternion.identity.
-            orientation = _orientation;
+            // The default parameter is an all-zero quaternion, which is no rotation; it is taken
+            // as Quaternion.identity.
+            orientation = _orientation.Equals(new Quaternion()) ? Quaternion.identity : _orientation;
             maxLayer = _maxLayer;
             maxDistance = _maxDistance;
         }

@@ -148,6 +148,12 @@ namespace VLabGeneralAbility.Adsorb
             base.Dispose();
 
             if (hideCoroutine != null) StopCoroutine(hideCoroutine);
+            // The combined mesh and the material made in Create are not freed with the object.
+            if (effectMeshRender != null)
+            {
+                Destroy(effectMeshRender.GetComponent<MeshFilter>().mesh);
+                Destroy(effectMeshRender.material);
+            }
             Destroy(gameObject);
         }
     }

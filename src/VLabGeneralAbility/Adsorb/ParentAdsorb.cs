@@ -258,8 +258,10 @@ namespace VLabGeneralAbility.Adsorb
         }
         public void AdsorbEnd(AdsorbType _type, ChildAdsorb _child, bool _isLoad)
         {
-            // Clears every preview effect this parent made, not only the adsorbed child's.
+            // Clears every preview effect this parent made, not only the adsorbed child's, and so
+            // forgets which child each belonged to.
             adsorbEffectManager.DisposeAllEffect();
+            preAdsorbEffectList.Clear();
             AdsorbCallback?.Invoke(NewActionList(this, _child, _type.ToString(), _isLoad, ""));
         }
         public void DisAdsorb(AdsorbType _type, ChildAdsorb _child)//解除吸附
