@@ -65,11 +65,14 @@ namespace VLabGeneralAbility
         // Update is called once per frame
         void Update()
         {
-            // Holding P spawns a burst of droplets every frame, at the object's own position.
+#if UNITY_EDITOR
+            // Editor test key: holding P spawns a burst of droplets every frame, at the object's
+            // own position; a built lab has none.
             if (Input.GetKey(KeyCode.P))
             {
                 CreatePourEffect(10.0f, transform.position);
             }
+#endif
         }
         void FixedUpdate()
         {

@@ -3,8 +3,8 @@ using UnityEngine;
 
 namespace VLabInteractiveAbility {
     /// <summary>
-    /// Bridges a GameObject to its actor; Init must run before Update, OnDestroy or OnDrawGizmos,
-    /// all of which use _actor.
+    /// Bridges a GameObject to its actor; Init must run before Update or OnDestroy, which use
+    /// _actor. OnDrawGizmos, which the editor also calls before Init, skips a missing actor.
     /// </summary>
     public class ActorComponent : MonoBehaviour {
 
@@ -31,7 +31,7 @@ namespace VLabInteractiveAbility {
         }
 
         void OnDrawGizmos() {
-            _actor.EmitStateEvent("OnDrawGizmos", null);
+            _actor?.EmitStateEvent("OnDrawGizmos", null);
         }
 
         public void Init() {

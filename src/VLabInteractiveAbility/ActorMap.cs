@@ -18,11 +18,11 @@ namespace VLabInteractiveAbility
         {
             var actors = new List<IActor>();
 
-            // A zero-distance box cast in the X direction with the default rotation, so it acts as
+            // A zero-distance box cast in the X direction with no rotation, so it acts as
             // an overlap test of the axis-aligned box. The direction has no effect at distance 0.
             // Colliders already inside the box may not be reported, since that is how BoxCastAll
             // behaves at the start of a cast.
-            var hits = Physics.BoxCastAll(bounds.center, bounds.extents, new Vector3(1, 0, 0), default(Quaternion), 0f);
+            var hits = Physics.BoxCastAll(bounds.center, bounds.extents, new Vector3(1, 0, 0), Quaternion.identity, 0f);
             foreach (var hit in hits)
             {
                 // Colliders that belong to no actor are skipped. An actor with several colliders
@@ -50,7 +50,7 @@ namespace VLabInteractiveAbility
 
             // Unlike FindPoints, this keeps one entry per hit, so a point hit by several colliders
             // can appear more than once.
-            var hits = Physics.BoxCastAll(bounds.center, bounds.extents, new Vector3(1, 0, 0), default(Quaternion), 0f);
+            var hits = Physics.BoxCastAll(bounds.center, bounds.extents, new Vector3(1, 0, 0), Quaternion.identity, 0f);
             foreach (var hit in hits)
             {
                 var actorPoint = InteractAbilitySystem.GetActorChildByCollider(hit.collider);
@@ -101,7 +101,7 @@ namespace VLabInteractiveAbility
         {
             var pairs = new List<ActorPoint.Pair>();
             var hits = Physics.BoxCastAll(
-                bounds.center, bounds.extents, new Vector3(1, 0, 0), default(Quaternion), 0f
+                bounds.center, bounds.extents, new Vector3(1, 0, 0), Quaternion.identity, 0f
             );
             // Targets are de-duplicated by id first. Each detector and target combination is then
             // tried once, giving at most detectors × targets pairs. For example, 2 detectors and 3

@@ -1085,9 +1085,11 @@ namespace VLabInteractiveAbility
             // appends the parent again at the end.
             for (int index = parents.Count - 1; index >= 0; index--)
             {
-                var parent = parents[index];
                 // Disjoint can call AddPreJointState during interaction, which may drop other
-                // non-reversed parents from the list.
+                // non-reversed parents from the list; indexes past its end are skipped.
+                if (index >= parents.Count)
+                    continue;
+                var parent = parents[index];
                 Disjoint(parent, false);
                 Joint(parent, false);
             }
@@ -1101,6 +1103,9 @@ namespace VLabInteractiveAbility
             }
             for (int index = parents.Count - 1; index >= 0; index--)
             {
+                // As in Rejoint, parents dropped by the pre-joint pass are skipped.
+                if (index >= parents.Count)
+                    continue;
                 var parent = parents[index];
                 Disjoint(parent);
             }

@@ -66,10 +66,11 @@ namespace VLabInteractiveAbility
 
             HashSet<string> hash = new HashSet<string>();
             hash.Add("touchpad");
-            // The touchpad opens and closes the tweezers while they are held.
+            // The touchpad opens and closes the tweezers while they are held; the listener stays
+            // after the tweezers are destroyed, and is ignored then.
             SRInputPerformanceLib.SRPerformanceFacade.AddAxisKeyClick(hash, (info) =>
             {
-                if (!isMove)
+                if (!this || !isMove)
                     return;
                 if ("KeysDown" == info.m_strType)
                 {

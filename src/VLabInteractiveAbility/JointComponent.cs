@@ -517,8 +517,8 @@ namespace VLabInteractiveAbility
             jointPoints.Clear();
             beJointedPoints.Clear();
             // luaObjId is null when Awake never reached the attribute read, and then there is
-            // nothing to remove. Removing a key that is absent is a no-op.
-            if (luaObjId != null)
+            // nothing to remove. An id registered by another actor stays with that actor.
+            if (luaObjId != null && jointPointComponents.TryGetValue(luaObjId, out var registered) && registered == this)
             {
                 jointPointComponents.Remove(luaObjId);
             }
@@ -985,12 +985,12 @@ namespace VLabInteractiveAbility
         }
 
         /// <summary>
-        /// Keys A to D act only on an object with this exact name. They call the handlers directly
-        /// instead of raising actor events.
+        /// Editor test keys: A to D act only on an object with this exact name. They call the
+        /// handlers directly instead of raising actor events, and a built lab has none of them.
         /// </summary>
         void Update()
         {
-          
+#if UNITY_EDITOR
             if (Input.GetKeyDown(KeyCode.A))
             {
                 if (gameObject.name.Equals("BoLiPianElement"))
@@ -1027,6 +1027,7 @@ namespace VLabInteractiveAbility
                     BeJointedPointOpenSlideClamp(openSlideClamp.selfTag, openSlideClamp.otherTag, openSlideClamp.otherObjType, openSlideClamp.enable);
                 }
             }
+#endif
         }
     }
 }

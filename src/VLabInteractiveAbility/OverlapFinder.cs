@@ -37,12 +37,16 @@ namespace VLabInteractiveAbility
         }
 
         /// <summary>
-        /// Unlike the other finders, this clears result before any null check, and a null
-        /// beCheckComponents reaches the marking callbacks.
+        /// Unlike the other finders, this clears result before the null check, so a null
+        /// beCheckComponents gives an empty result.
         /// </summary>
         public void FindEasyFindComponets<T>(Bounds bounds, IEnumerable<T> beCheckComponents, Predicate<T> filter, ref HashSet<T> result) where T : EasyToFindComponent
         {
             result.Clear();
+            if (beCheckComponents == null)
+            {
+                return;
+            }
             OverlapExtentions.OverlapFind(bounds, 0, filter, ref result, () =>
             {
                 foreach (var ele in beCheckComponents)

@@ -43,6 +43,8 @@ namespace VLabInteractiveAbility
 
         protected override void OnPlay()
         {
+            // Each play starts from no elapsed time.
+            costTime = 0f;
         }
 
         protected override void OnReset()

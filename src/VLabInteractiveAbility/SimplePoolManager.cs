@@ -82,6 +82,12 @@ namespace VLabInteractiveAbility
                 // The object is cleared before it leaves the map, so the pooled objects are
                 // destroyed too.
                 pools.Remove(typeof(T).Name + poolName);
+                // The holder object made in CreatePool goes with its pool.
+                var holder = transform.Find(typeof(T).Name + poolName);
+                if (holder != null)
+                {
+                    Destroy(holder.gameObject);
+                }
             }
         }
 

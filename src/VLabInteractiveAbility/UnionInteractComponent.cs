@@ -119,8 +119,13 @@ namespace VLabInteractiveAbility {
 			HashSet<string> axisKeySet = new HashSet<string>();
 			axisKeySet.Add("touchpad");
 
-			// Touchpad presses are subscribed globally, so every instance receives every press.
+			// Touchpad presses are subscribed globally, so every instance receives every press;
+			// the input library keeps the listener after this object is destroyed, so it is
+			// ignored then.
 			SRPerformanceFacade.AddAxisKeyClick(axisKeySet, info => {
+				if (!this) {
+					return;
+				}
 				if (info.m_strType == "KeysDown") {
 					OnTouchDown(null, actorPoints);
 				} else if (info.m_strType == "KeysUp") {

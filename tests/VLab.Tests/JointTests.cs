@@ -270,6 +270,22 @@ namespace VLab.Tests
             AssertAt(s, 380.2f, 1.6f, 0);
             lab.Run($"move {s} begin");
             Assert.False(Joined(s));
+
+            // The letter keys change no rules, whatever the part is called.
+            lab.Run(Part("BoLiPianElement", 388, "glass") + "key A down\nwait 0.04\nkey A up");
+            Assert.Null(Be("BoLiPianElement").FindCanJointThisPoint("4342-BoLiGaiAbsorbPoint").JointConstraint);
+        }
+
+        [Fact]
+        public void WhileDetectingInADrag_DisjointAll_CopesWithParentsLeaving()
+        {
+            string r = "JointTwoRail", s = "JointTwoSlider";
+            var lab = new Lab();
+            lab.Run(Part(r, 386, "rail", RailChildren) + Part(s, 389, "slider") + "wait 0.1\n" +
+                    $"event {s} BE_JOINTED_POINT_OPEN_DETECT {{\"selfTag\":\"Shoe\",\"enable\":true}}\nmove {s} begin\n" +
+                    Joint(r, "Rail", s, "Shoe") + "\n" + Joint(r, "Plate", s, "Shoe") + $"\nevent {s} BE_JOINTED_POINT_DISJOINT_ALL");
+            Assert.DoesNotContain("error", lab.Output);
+            Assert.False(Joined(s));
         }
 
         [Fact]
