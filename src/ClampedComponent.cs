@@ -5,7 +5,7 @@ using SRInputInteractiveLib;
 using SRInputPerformanceLib;
 
 [ActorComponentAttribute]
-public class ClampedComponent : MonoBehaviour
+public class ClampedComponent : MonoBehaviour, IBeginDragHandler
 {
 	ActorComponent _actorCom;
 

@@ -205,9 +205,9 @@ public class DropperComponent : MonoBehaviour, IPointerDownHandler, IPointerUpHa
         _actorCom.actor.RemoveState(StateId.DROPPERED_PREABSORB_STATE);
         TryDropperTask task = new TryDropperTask(this.preAbsorb);
         _actorCom.actor.DoTask(task);
-        // targetObj is null when the task finds no target; targetContainer then keeps its old
-        // value.
+        // targetObj is null when the task finds no target, and targetContainer with it.
         this.targetObj = task.targetObj;
+        this.targetContainer = null;
 
         if (this.targetObj != null)
         {
@@ -254,9 +254,9 @@ public class DropperComponent : MonoBehaviour, IPointerDownHandler, IPointerUpHa
         autoCoroutine = StartCoroutine(AutoWater());
         if (!isClick) return;
         isClick = false;
-        // isClick is only set when targetObj was non-null at press time; targetObj must still be
-        // set here.
-        DropperedComponent dropper = targetObj.GetComponent<DropperedComponent>();
+        // isClick is only set when targetObj was non-null at press time; a hand break or a drag
+        // end without a target may have cleared it since.
+        DropperedComponent dropper = targetObj != null ? targetObj.GetComponent<DropperedComponent>() : null;
         if (dropper != null)
             dropper.ByEndPress();
         _actorCom.actor.EmitEvent(ActorEvent.DROPPER_END_RELEASE, null);
@@ -348,6 +348,9 @@ public class DropperComponent : MonoBehaviour, IPointerDownHandler, IPointerUpHa
         //完成后移除
         seq.OnComplete(() =>
         {
+            // The material copy made for the colour goes with the droplet.
+            if (Liquid != null)
+                GameObject.Destroy(oneSpill.GetComponent<Renderer>().material);
             GameObject.Destroy(oneSpill);
         });
     }
@@ -479,6 +482,8 @@ public class DropperComponent : MonoBehaviour, IPointerDownHandler, IPointerUpHa
     }
     void OnDrawGizmos()
     {
+        // The editor can draw before Awake has added the entry.
+        if (!preAbsorb.ContainsKey(ActorTag.DROPPER)) return;
         Vector3 v = this.gameObject.transform.TransformPoint(preAbsorb[ActorTag.DROPPER].viewLocalPos);
 
         // DrawCube takes full size, so half extents are doubled.

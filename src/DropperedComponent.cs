@@ -23,7 +23,7 @@ class DropperedComponent : MonoBehaviour
     }
     public void AddSolutions(object Content)
     {
-        _actorCom.actor.EmitEvent(ActorEvent.DROPPERBY_STATE_ADDSOLUTIONS, null);
+        _actorCom.actor.EmitEvent(ActorEvent.DROPPERBY_STATE_ADDSOLUTIONS, Content);
     }
     public void ByPress(object obj)
     {

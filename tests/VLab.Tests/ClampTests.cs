@@ -74,7 +74,10 @@ namespace VLab.Tests
             Assert.False(tw.HasState("ClampState"));
             Assert.False(Lab.Actor("ClampGrItem").HasState("ClampedState"));
             At(new Vector3(212, 0.75f, 0), "ClampGrItem");
-            lab.Run("move ClampGr end");
+            lab.Run("move ClampGr end\nmove ClampGr begin\nmove ClampGr to 212 0.85 0\nwait 0.04\nmove ClampGr end");
+            Assert.True(Lab.Actor("ClampGrItem").HasState("ClampedState"));
+            lab.Run("drag ClampGrItem begin\ndrag ClampGrItem end");
+            Assert.False(Lab.Actor("ClampGrItem").HasState("ClampedState"));
         }
 
         [Fact]

@@ -150,6 +150,9 @@ namespace VLab.Tests
             lab.Run("event PourPDropper DropperHandAbsorb {\"targetUid\":\"PourPBottle\"}\nwait 0.02");
             Assert.True(Lab.Actor("PourPDropper").HasState(3001));
             Assert.True(Lab.Actor("PourPBottle").HasState(3002));
+
+            lab.Run("listen PourPBottle DropperByStartAddSolutions\ncall PourPBottle DropperedComponent.AddSolutions drops");
+            Assert.Contains("PourPBottle emits DropperByStartAddSolutions drops", lab.Output);
         }
 
         [Fact]
