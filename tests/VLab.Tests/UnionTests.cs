@@ -101,6 +101,10 @@ namespace VLab.Tests
             Assert.True(Has("UnionB2", "HighlightState"));
             Assert.True(Lab.Object("UnionB2").GetComponent<Highlighter>().highlighted);
             Assert.False(guide.gameObject.activeSelf);
+            lab.Run("event UnionC2 FORBID_DETECT_EVENT true\nwait 0.04");
+            Assert.False(Has("UnionC2", "PreDetectState"));
+            lab.Run("event UnionC2 FORBID_DETECT_EVENT false\nwait 0.04");
+            Assert.True(Has("UnionC2", "PreDetectState"));
 
             lab.Run("move UnionC2 end\nwait 0.04");
             Assert.False(Lab.Object("UnionB2").GetComponent<Highlighter>().highlighted);
