@@ -142,9 +142,9 @@ namespace VLabInteractiveAbility.ActorSystem{
         {
             list.Clear();
             Vector3 direction = center - Camera.main.transform.position;
-            RaycastHit[] b = Physics.BoxCastAll(center, halfExtents, direction);
+            RaycastHit[] hits = Physics.BoxCastAll(center, halfExtents, direction);
 
-            foreach (var hit in b)
+            foreach (var hit in hits)
             {                
                 IActor tmpActor = InteractAbilitySystem.GetActor(hit.collider.gameObject);
                 if (tmpActor == null || tmpActor.GetId() == actor.GetId())

@@ -94,9 +94,9 @@ namespace VLabInteractiveAbility.ActorSystem
             // Fills actorCheckList in place. The list is reused across calls.
             CheckWayUtl.HandleViewCheckBox(actor, tag, center, halfExtents, ref actorCheckList);
 
-            for (var qq = 0; qq < actorCheckList.Count; ++qq)
+            for (var i = 0; i < actorCheckList.Count; ++i)
             {
-                IActor target = actorCheckList[qq];
+                IActor target = actorCheckList[i];
                 if (target == null)
                 {
                     continue;

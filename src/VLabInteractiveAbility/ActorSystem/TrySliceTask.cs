@@ -52,8 +52,8 @@ namespace VLabInteractiveAbility.ActorSystem
                     // false blocks it.
                     if (actor.HasAttr(ActorAttr.SLICED_ENABLE))
                     {
-                        var qw= actor.GetAttrAsBool(ActorAttr.SLICED_ENABLE);
-                        if (qw == false)
+                        var sliceEnabled= actor.GetAttrAsBool(ActorAttr.SLICED_ENABLE);
+                        if (sliceEnabled == false)
                         {
                             continue;
                         }
