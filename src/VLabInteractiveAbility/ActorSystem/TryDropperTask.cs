@@ -110,8 +110,8 @@ namespace VLabInteractiveAbility.ActorSystem
                 {
                     continue;
                 }
-                // A target in state 3002 is skipped.
-                if (target.HasState(3002))
+                // A target that is already droppered is skipped.
+                if (target.HasState(StateId.DROPPERED_STATE))
                 {
                     continue;
                 }
