@@ -59,21 +59,21 @@ namespace VLabInteractiveAbility.ActorSystem
 		{
 			ActorPoint.Pair pair = _current.Value;
 
-			IActor detected = pair.detector.actor;
-			ActorPoint detector = pair.detected;
+			IActor detectorActor = pair.detector.actor;
+			ActorPoint detectedPoint = pair.detected;
 
-			Transform trans = detected.transform.Find(this._actionData.modelPath);
+			Transform trans = detectorActor.transform.Find(this._actionData.modelPath);
 			if (null == trans) {
 				UnityEngine.Debug.LogWarning ("CreateGhost no found child, path = " + this._actionData.modelPath);
 				return;
 			}
 
-			this._ghost = GhostComponent.Create (trans, detector.transform);
+			this._ghost = GhostComponent.Create (trans, detectedPoint.transform);
 
 			Vector3 pos = _actionData.GetAdjustPosition ();
 			Quaternion qut = _actionData.GetAdjustRotation ();
-			this._ghost.transform.position = detector.transform.TransformPoint (pos);
-			this._ghost.transform.rotation = detector.transform.rotation * qut;
+			this._ghost.transform.position = detectedPoint.transform.TransformPoint (pos);
+			this._ghost.transform.rotation = detectedPoint.transform.rotation * qut;
 		}
 	}
 }
