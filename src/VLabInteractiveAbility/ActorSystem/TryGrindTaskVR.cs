@@ -48,9 +48,7 @@ namespace VLabInteractiveAbility.ActorSystem
                                 UnityEngine.Debug.LogError("#####TryGrindTaskVR ERROR : can`t find Head Transform###");
                                 return;
                             }
-                            // Despite the name, this is the distance from the pestle head to the
-                            // container bottom, not to the mouth.
-                            float containerMouthToPestleHead = Vector3.Distance(pestleHead.position, bottom.Value);
+                            float bottomToPestleHead = Vector3.Distance(pestleHead.position, bottom.Value);
                             Vector3 dirTop = mouth.Value - bottom.Value;
                             Vector3 dirHead = pestleHead.position - bottom.Value;
                             // This is the angle between the bottom-to-mouth axis and the
@@ -60,7 +58,7 @@ namespace VLabInteractiveAbility.ActorSystem
 
                             // Both tests must pass: the head within 0.04 units of the bottom, and
                             // in the upper half-space.
-                            if (containerMouthToPestleHead < 0.04 && angle < 90f)
+                            if (bottomToPestleHead < 0.04 && angle < 90f)
                             {
                                 actor.EmitEvent(ActorEvent.GRIND_HIT, target2UUId);
                             }

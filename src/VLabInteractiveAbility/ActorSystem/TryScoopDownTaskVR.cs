@@ -28,8 +28,8 @@ namespace VLabInteractiveAbility.ActorSystem
                     Container container = hitActor.GetComponent<Container>();
                     if (null == container)
                         return;
-                    Transform pestleHead = actor.transform.Find("Head");
-                    if (null == pestleHead)
+                    Transform spoonHead = actor.transform.Find("Head");
+                    if (null == spoonHead)
                     {
                         UnityEngine.Debug.LogError("#####TryScoopUpTaskVR ERROR : can`t find Head Transform###");
                         return;
@@ -38,8 +38,8 @@ namespace VLabInteractiveAbility.ActorSystem
                     Vector3? bottom = container.GetBottomPos();
                     Vector3 dirTop = mouth.Value - bottom.Value;
                     float height = Vector3.Distance(mouth.Value, bottom.Value);
-                    float containerMouthToPestleHead = Vector3.Distance(bottom.Value, pestleHead.position);
-                    if(actor.HasTag(ActorTag.SCOOPDOWN_STATUS)&& containerMouthToPestleHead>height) //是否正常移出容器口
+                    float bottomToSpoonHead = Vector3.Distance(bottom.Value, spoonHead.position);
+                    if(actor.HasTag(ActorTag.SCOOPDOWN_STATUS)&& bottomToSpoonHead>height) //是否正常移出容器口
                     {
                         actor.RemoveTag(ActorTag.SCOOPDOWN_STATUS);
                         UnityEngine.Debug.LogError(string.Format("#######药匙移出释放容器########"));               
@@ -56,8 +56,8 @@ namespace VLabInteractiveAbility.ActorSystem
                     {
                         Vector3 dirFront = actor.transform.TransformDirection(Vector3.right);
                         float dirAngle = Vector3.Angle(dirTop, dirFront);
-                        float distance = VLabGeneralAbility.CalculateUtility.DistancePoint2Line(pestleHead.position, mouth.Value, bottom.Value);
-                        if (containerMouthToPestleHead <= height * 0.9 && distance <= containerRadius && dirAngle >= 30)
+                        float distance = VLabGeneralAbility.CalculateUtility.DistancePoint2Line(spoonHead.position, mouth.Value, bottom.Value);
+                        if (bottomToSpoonHead <= height * 0.9 && distance <= containerRadius && dirAngle >= 30)
                         {
                             actor.RemoveState("ScoopUpState");
                             actor.AddState("ScoopDownState", context);
@@ -71,7 +71,7 @@ namespace VLabInteractiveAbility.ActorSystem
                                 comp.ContainerFinishPlace(target1UUId);
                             }
                         }
-                        else if (containerMouthToPestleHead <= height*0.9 && distance <= containerRadius && dirAngle < 30)
+                        else if (bottomToSpoonHead <= height*0.9 && distance <= containerRadius && dirAngle < 30)
                         {
                             actor.RemoveState("ScoopUpState");
                             actor.AddState("ScoopDownState", context);
@@ -87,7 +87,7 @@ namespace VLabInteractiveAbility.ActorSystem
                         }
                         else if(angle > 150)
                         {
-                            if (containerMouthToPestleHead <= height * 0.9 && distance <= containerRadius)
+                            if (bottomToSpoonHead <= height * 0.9 && distance <= containerRadius)
                             {
                                 actor.RemoveState("ScoopUpState");
                                 actor.AddState("ScoopDownState", context);
