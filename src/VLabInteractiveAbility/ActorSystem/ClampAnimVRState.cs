@@ -52,11 +52,11 @@ namespace VLabInteractiveAbility.ActorSystem
             // Owner position in the bottom's local space: y is height above the bottom, x and z
             // give the horizontal distance from its axis.
             var localPosition = bottom.transform.InverseTransformPoint(owner.transform.position);
-            var radius = new Vector3(localPosition.x, 0.0f, localPosition.z).magnitude;
+            var axisDistance = new Vector3(localPosition.x, 0.0f, localPosition.z).magnitude;
 
             // Inside means within the radius and strictly between bottom and mouth; with radius
             // 0.05, height 0.2 and local point (0.03, 0.1, 0), it counts as inside.
-            if (radius < radiusVal && localPosition.y < height && localPosition.y > 0)
+            if (axisDistance < radiusVal && localPosition.y < height && localPosition.y > 0)
             {
                 container.EmitEvent(ActorEvent.DIRECT_CREATEELEMENT_EVENT,owner.GetAttr(ActorAttr.LUA_OBJECT_UUID));
                 RemoveSelf();

@@ -22,9 +22,9 @@ namespace VLabInteractiveAbility.ActorSystem
                 Debug.LogWarning("TryClampVrTask, no found container ablity");
                 return;
             }
-            GameObject mouse = container.GetMouth();
-            GameObject bottle = container.GetBottom();
-            if (null == mouse || null == bottle)
+            GameObject mouth = container.GetMouth();
+            GameObject bottom = container.GetBottom();
+            if (null == mouth || null == bottom)
             {
                 Debug.LogWarning("TryClampVrTask, no found mouth or bottom");
                 return;
@@ -33,11 +33,11 @@ namespace VLabInteractiveAbility.ActorSystem
             {
                 return;
             }
-            float distanceBetweenTwoPoints = Vector3.Distance(mouse.transform.position, bottle.transform.position);
+            float distanceBetweenTwoPoints = Vector3.Distance(mouth.transform.position, bottom.transform.position);
             float containerRadius = float.Parse(hitActor.GetAttr(ActorAttr.LUA_CONTAINER_RADIUS).ToString());
-            Vector3 pos = bottle.transform.InverseTransformPoint(actor.transform.position);
-            Vector3 temp = new Vector3(pos.x, 0, pos.z);
-            if (temp.magnitude < containerRadius && pos.y < distanceBetweenTwoPoints&& pos.y > 0)
+            Vector3 pos = bottom.transform.InverseTransformPoint(actor.transform.position);
+            Vector3 horizontal = new Vector3(pos.x, 0, pos.z);
+            if (horizontal.magnitude < containerRadius && pos.y < distanceBetweenTwoPoints&& pos.y > 0)
             {
                 container.EmitEvent(ActorEvent.DIRECT_CREATEELEMENT_EVENT, actor.GetAttr(ActorAttr.LUA_OBJECT_UUID));
             }
