@@ -15,7 +15,7 @@ namespace VLabInteractiveAbility.ActorSystem
 		{
 			base.OnAdd(context);
 			var hitActor = context.select;
-			var _actor = context.creator;
+			var pestle = context.creator;
 
 			if (hitActor == null)
 			{
@@ -26,15 +26,15 @@ namespace VLabInteractiveAbility.ActorSystem
 
 			// The hit actor is assumed to carry a MortarComponent. A missing one throws at
 			// StartGrindEvent.
-			MortarComponent _mortarEvent = hitActor.GetComponent<MortarComponent>();
-			var objectId = _actor.GetAttr(ActorAttr.LUA_OBJECT_UUID);
+			MortarComponent mortar = hitActor.GetComponent<MortarComponent>();
+			var objectId = pestle.GetAttr(ActorAttr.LUA_OBJECT_UUID);
 			var targetId =  hitActor.GetAttr(ActorAttr.LUA_OBJECT_UUID);
 			
 			hitActor.AddState("GrindedState",null);
 
-			_mortarEvent.StartGrindEvent(objectId);
+			mortar.StartGrindEvent(objectId);
 			
-			_actor.EmitEvent(ActorEvent.START_GRIND,targetId);
+			pestle.EmitEvent(ActorEvent.START_GRIND,targetId);
 
 
             Bounds parentBounds = VLabGeneralAbility.Util.CaculateBounds(hitActor.gameObject.transform);
@@ -83,9 +83,9 @@ namespace VLabInteractiveAbility.ActorSystem
             // The finish events and the state removals happen only when the tween completes.
             // Removing this state early does not stop the sequence.
             seq.OnComplete(() => {
-                _actor.EmitEvent(ActorEvent.FINISH_GRIND, targetId);
-                _mortarEvent.FinishGrindEvent(objectId);
-                _actor.RemoveState("GrindState");
+                pestle.EmitEvent(ActorEvent.FINISH_GRIND, targetId);
+                mortar.FinishGrindEvent(objectId);
+                pestle.RemoveState("GrindState");
 				hitActor.RemoveState("GrindedState");
                 RemoveSelf();
             });
