@@ -80,10 +80,10 @@ namespace VLabInteractiveAbility.ActorSystem
             }
             // If a spoon head collider path resolves, the head bounds are used for detection
             // instead of the whole owner.
-            object h = owner.GetAttr(ActorAttr.SPOON_COL_PATH);
-            if (h!=null)
+            object colPath = owner.GetAttr(ActorAttr.SPOON_COL_PATH);
+            if (colPath!=null)
             {
-                string path = h.ToString();
+                string path = colPath.ToString();
                 Transform headTrans = owner.transform.Find(path);
                 if (null!=headTrans)
                 {
@@ -234,8 +234,8 @@ namespace VLabInteractiveAbility.ActorSystem
                 // Actors that have no Container pass the open check.
                 if (null != container)
                 {
-                    bool flag = container.GetOpenStatus();
-                    if(!flag)
+                    bool isOpen = container.GetOpenStatus();
+                    if(!isOpen)
                     {
                         return false;
                     }
