@@ -41,10 +41,10 @@ namespace VLabInteractiveAbility.ActorSystem
 
 			if (config.ContainsKey("boundExtent"))
 			{
-				var tmp = config["boundExtent"];
-				_config.boundExtent.x = tmp["x"].AsFloat;
-				_config.boundExtent.y = tmp["y"].AsFloat;
-				_config.boundExtent.z = tmp["z"].AsFloat;
+				var extent = config["boundExtent"];
+				_config.boundExtent.x = extent["x"].AsFloat;
+				_config.boundExtent.y = extent["y"].AsFloat;
+				_config.boundExtent.z = extent["z"].AsFloat;
 			}else
 			{
 				// The owner's bounds are padded by this much on each side when checking for
@@ -75,13 +75,13 @@ namespace VLabInteractiveAbility.ActorSystem
 		
 		public override void OnTick(float deltaTime)
 		{
-			var tmp = owner.transform.position -_lastPos ;
+			var moved = owner.transform.position -_lastPos ;
 			_lastPos = owner.transform.position;
 			_queue.Enqueue(new TimeDistace()
 			{
 				startTime = Time.realtimeSinceStartup,
 				time = deltaTime,
-				distance = tmp.magnitude
+				distance = moved.magnitude
 			});
 			
 			// Keeps only samples from the last 0.5 s of real time, so speed is a sliding average.
@@ -132,7 +132,7 @@ namespace VLabInteractiveAbility.ActorSystem
 
 		public bool HasContainerContact()
 		{
-			var rs = false;
+			var hasContact = false;
 			var bound = Util.CaculateBounds(owner.transform);
 			bound.extents += _config.boundExtent;
 			
@@ -152,15 +152,15 @@ namespace VLabInteractiveAbility.ActorSystem
 
 				// Only containers that StirManager marks as stirrable count, and the first one
 				// found becomes the contact point.
-				var rs0 = InteractAbilitySystem.Manager<StirManager>().GetStirValue(item.actor.GetLuaId());
-				if (rs0 )
+				var stirrable = InteractAbilitySystem.Manager<StirManager>().GetStirValue(item.actor.GetLuaId());
+				if (stirrable )
 				{
-					rs = true;
+					hasContact = true;
 					_contactPoint = item;
 					break;
 				}
 			}
-			return rs;
+			return hasContact;
 		}
 		
 		public override void OnRemove(Context context)
