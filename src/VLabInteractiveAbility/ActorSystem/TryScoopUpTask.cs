@@ -11,7 +11,7 @@ namespace VLabInteractiveAbility.ActorSystem
     class TryScoopUpTask : Task
     {
         Bounds bound;
-        private SpoonCtrl _obj;
+        private SpoonCtrl _spoon;
 
         public override void DoTask(IActor actor, Context context)
         {
@@ -72,24 +72,24 @@ namespace VLabInteractiveAbility.ActorSystem
 
                     if (container.GetOpenStatus())
                     {
-                        _obj = actor.GetComponent<SpoonCtrl>();
+                        _spoon = actor.GetComponent<SpoonCtrl>();
                         // Sets the slider cap. Amounts of 10 or more give Max 10 and Value 5.
                         // Smaller amounts are rounded to one decimal for Max, for example 3.46
                         // becomes 3.5. Below 5 the Value is set to that cap too, while from 5 up
                         // to 10 the Value stays as it was.
                         if (amount >= 10f)
                         {
-                            _obj._spinF.Max = 10f;
-                            _obj._spinF.Value = 5f;
+                            _spoon._spinF.Max = 10f;
+                            _spoon._spinF.Value = 5f;
                         }
                         else
                         {
                             var strData = amount.ToString("#0.0");
-                            float ff = System.Convert.ToSingle(strData);
-                            _obj._spinF.Max = ff;
+                            float roundedAmount = System.Convert.ToSingle(strData);
+                            _spoon._spinF.Max = roundedAmount;
                             if (amount < 5f)
                             {
-                                _obj._spinF.Value = ff;
+                                _spoon._spinF.Value = roundedAmount;
                             }
                         }
                         // ScoopUpState is added last, so this task returns early on later ticks.

@@ -26,7 +26,7 @@ namespace VLabInteractiveAbility.ActorSystem
         //创建的Actor容器
         private IActor _actor;
         //要输出的对象
-        private SpoonCtrl _obj;
+        private SpoonCtrl _spoon;
         //目标容器
         private Container targetContainer;
         //自身容器
@@ -72,16 +72,16 @@ namespace VLabInteractiveAbility.ActorSystem
                 return;
             }
 
-            _obj = owner.GetComponent<SpoonCtrl>();
+            _spoon = owner.GetComponent<SpoonCtrl>();
 
             //取消委托绑定
-            _obj.OnUIClose.RemoveAllListeners();
+            _spoon.OnUIClose.RemoveAllListeners();
             //委托绑定事件
-            _obj.OnUIClose.AddListener(UICloseEvent);
+            _spoon.OnUIClose.AddListener(UICloseEvent);
 
 
             //获取取料动作类型
-            int keeptype = container.TryGetScoopMotionType();
+            int motionType = container.TryGetScoopMotionType();
 
             //给选中的Container添加防干扰状态
             hitActor.AddState("ScoopedState", null);
@@ -90,7 +90,7 @@ namespace VLabInteractiveAbility.ActorSystem
             _action = new RotateAroundAction();
 
             //试管/量筒
-            if (keeptype == 0)
+            if (motionType == 0)
             {
                 InputType = 0;
                 // Hover beside the mouth: offset by the spoon's half width on x and raised 0.04
@@ -185,7 +185,7 @@ namespace VLabInteractiveAbility.ActorSystem
 
             }
             //3d10
-            else if (keeptype == 1)
+            else if (motionType == 1)
             {
                 InputType = 0;
                 Vector3 fromPos = Vector3.zero;
@@ -255,7 +255,7 @@ namespace VLabInteractiveAbility.ActorSystem
 
             }
             //试剂瓶
-            else if (keeptype == 2)
+            else if (motionType == 2)
             {
 
                 Vector3 fromPos = Vector3.zero;
@@ -331,7 +331,7 @@ namespace VLabInteractiveAbility.ActorSystem
                 seq1.Join(owner.gameObject.transform.DOLocalRotate(new Vector3(0, 0, 0), 1f, RotateMode.Fast));
                 seq1.OnComplete(OnComplete);
             }
-            else if (keeptype == 3)
+            else if (motionType == 3)
             {
                 //材料取出模式
                 InputType = 1;
@@ -459,23 +459,23 @@ namespace VLabInteractiveAbility.ActorSystem
             //取料
             if (_actor.HasState("ScoopUpState"))
             {
-                _obj.PickUp = true;
+                _spoon.PickUp = true;
                 _actor.EmitEvent(ActorEvent.FINISHSCOOPUP, luaObjID);
-                var confidtion = hitActor.GetComponent<ContainerScoopComponent>();
-                if (confidtion)
+                var scoopComp = hitActor.GetComponent<ContainerScoopComponent>();
+                if (scoopComp)
                 {
-                    confidtion.ContainerFinishScoop(selfLuaObjID);
+                    scoopComp.ContainerFinishScoop(selfLuaObjID);
                 }
 
             }
             else
             {
-                _obj.PickUp = false;
+                _spoon.PickUp = false;
                 _actor.EmitEvent(ActorEvent.FINISHSCOOPDOWN, luaObjID);
-                var confidtion = hitActor.GetComponent<ContainerPlaceComponent>();
-                if (confidtion)
+                var placeComp = hitActor.GetComponent<ContainerPlaceComponent>();
+                if (placeComp)
                 {
-                    confidtion.ContainerFinishPlace(selfLuaObjID);
+                    placeComp.ContainerFinishPlace(selfLuaObjID);
                 }
             }
             //移除防干扰的状态
@@ -545,8 +545,8 @@ namespace VLabInteractiveAbility.ActorSystem
                 if (owner.HasState("ScoopUpState"))
                 {
                     owner.RemoveState("ScoopUpState", null);
-                    _obj._spinF.Max = 10.0f;
-                    _obj._spinF.Value = 5.0f;
+                    _spoon._spinF.Max = 10.0f;
+                    _spoon._spinF.Value = 5.0f;
                 }
 
 
