@@ -42,15 +42,15 @@ namespace VLabInteractiveAbility.ActorSystem
 				this.clampedTrans = this.pair.Value.detected.transform;
 			} else {
 				//如果设置了夹取点，那么使用夹取点
-				Transform clampTrans = this.target.GetTransformByAttr(ActorAttr.CLAMP_POINT);
-				if (null != clampTrans) {
-					this.clampTrans = clampTrans;
+				Transform pointTrans = this.target.GetTransformByAttr(ActorAttr.CLAMP_POINT);
+				if (null != pointTrans) {
+					this.clampTrans = pointTrans;
 				}
 
 				//如果设置了被夹取点，那么使用被夹取点
-				clampTrans = this.owner.GetTransformByAttr(ActorAttr.CLAMPED_POINT);
-				if (null != clampTrans) {
-					this.clampedTrans = clampTrans; 
+				pointTrans = this.owner.GetTransformByAttr(ActorAttr.CLAMPED_POINT);
+				if (null != pointTrans) {
+					this.clampedTrans = pointTrans; 
 				}
 			}
 
