@@ -88,14 +88,14 @@ namespace VLabInteractiveAbility.ActorSystem
 		{
 			base.OnRemove (context);
 
-			var move = SRPerformanceFacade.GetPerformance<ISRMoveComponent>(owner.gameObject);
-			if (null != move) {
-				move.SetEnableCtrl (true);
+			var moveOwner = SRPerformanceFacade.GetPerformance<ISRMoveComponent>(owner.gameObject);
+			if (null != moveOwner) {
+				moveOwner.SetEnableCtrl (true);
 			}
 
-			var move2 = null == targetActor ? null : SRPerformanceFacade.GetPerformance<ISRMoveComponent>(targetActor.gameObject);
-			if (null != move2) {
-				move2.SetEnableCtrl (true);
+			var moveTarget = null == targetActor ? null : SRPerformanceFacade.GetPerformance<ISRMoveComponent>(targetActor.gameObject);
+			if (null != moveTarget) {
+				moveTarget.SetEnableCtrl (true);
 			}
 
 			if(this.link != null) {
