@@ -55,10 +55,10 @@ namespace VLabInteractiveAbility.ActorSystem {
             IActor controlActor = _jointPoint.actor;
             GameObject constraintParentGo = _jointPoint.gameObject;                         //插入点
             IActor jointedActor = _jointedPoint.actor;
-            ActorPoint v = _jointedPoint;                                                   //被插入点
+            ActorPoint jointedPoint = _jointedPoint;                                        //被插入点
             linkParent = constraintParentGo.AddComponent<LinkRelationParent>();
 
-            GameObject constraintChildGo = _actionConfig.childFollow ? v.gameObject : jointedActor.gameObject;
+            GameObject constraintChildGo = _actionConfig.childFollow ? jointedPoint.gameObject : jointedActor.gameObject;
             linkChild = constraintChildGo.gameObject.AddComponent<LinkRelationChild>();
             linkParent.BiuldLinkRelation(linkChild);
             // Locked while idle so the child follows the parent; drag events unlock it and lock it
@@ -71,7 +71,7 @@ namespace VLabInteractiveAbility.ActorSystem {
             if (moveComponent != null) {
                 moveComponent.AddMotorSpeedCalculator<ILineSlideClampMotorSpeedCalculator>();
                 moveComponent.SetClimbEnable(false);
-                int jointedPointId = v.GetId();
+                int jointedPointId = jointedPoint.GetId();
                 // constraintLimit must hold at least two values: index 0 is the minimum and index
                 // 1 the maximum along the joint axis.
                 LineSlideClampConstraintData constraintData = SlideClampConstraintDataContainer.RefreshLineSlideClampLimitData(
@@ -123,7 +123,7 @@ namespace VLabInteractiveAbility.ActorSystem {
             IActor controlActor = _jointPoint.actor;
             GameObject constraintParentGo = _jointPoint.gameObject;
             IActor jointedActor = _jointedPoint.actor;
-            ActorPoint v = _jointedPoint;
+            ActorPoint jointedPoint = _jointedPoint;
 
             ISRMoveComponent moveComponent = jointedActor.gameObject.GetPerformance<ISRMoveComponent>();
             if (moveComponent != null) {
@@ -137,7 +137,7 @@ namespace VLabInteractiveAbility.ActorSystem {
                         common.RootTransform.localToWorldMatrix.MultiplyPoint3x4(Vector3.zero)
                         );
                 }
-                int jointedPointId = v.GetId();
+                int jointedPointId = jointedPoint.GetId();
                 // Key must match the jointed point id string used when the constraint data was
                 // created.
                 SlideClampConstraintDataContainer.Remove<LineSlideClampConstraintData>(jointedPointId.ToString());

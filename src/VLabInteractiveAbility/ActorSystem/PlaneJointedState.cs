@@ -58,12 +58,12 @@ namespace VLabInteractiveAbility.ActorSystem {
             IActor controlActor = _jointPoint.actor;
             GameObject constraintParentGo = _jointPoint.gameObject;                         //插入点
             IActor jointedActor = _jointedPoint.actor;
-            ActorPoint v = _jointedPoint;                                                   //被插入点
+            ActorPoint jointedPoint = _jointedPoint;                                        //被插入点
             linkParent = constraintParentGo.AddComponent<LinkRelationParent>();
 
             // Same childFollow rule as the joint side: either only the jointed point or its whole
             // actor follows the link parent.
-            GameObject constraintChildGo = _actionConfig.childFollow ? v.gameObject : jointedActor.gameObject;
+            GameObject constraintChildGo = _actionConfig.childFollow ? jointedPoint.gameObject : jointedActor.gameObject;
             linkChild = constraintChildGo.gameObject.AddComponent<LinkRelationChild>();
             linkParent.BiuldLinkRelation(linkChild);
             // Locked while idle so the child follows the parent; drag events unlock it and lock it
@@ -76,7 +76,7 @@ namespace VLabInteractiveAbility.ActorSystem {
             if (moveComponent != null) {
                 moveComponent.AddMotorSpeedCalculator<IRectangleSlideClampMotorSpeedCalculator>();
                 moveComponent.SetClimbEnable(false);
-                int jointedPointId = v.GetId();
+                int jointedPointId = jointedPoint.GetId();
                 // Constraint data is keyed by the jointed point's id as a string; OnRemove must
                 // use the same key.
                 RectangleSlideClampConstraintData constraintData = SlideClampConstraintDataContainer.RefreshRectangleSlideClampLimitData(
@@ -130,7 +130,7 @@ namespace VLabInteractiveAbility.ActorSystem {
             IActor controlActor = _jointPoint.actor;
             GameObject constraintParentGo = _jointPoint.gameObject;
             IActor jointedActor = _jointedPoint.actor;
-            ActorPoint v = _jointedPoint;
+            ActorPoint jointedPoint = _jointedPoint;
 
             ISRMoveComponent moveComponent = jointedActor.gameObject.GetPerformance<ISRMoveComponent>();
             if (moveComponent != null) {
@@ -145,7 +145,7 @@ namespace VLabInteractiveAbility.ActorSystem {
                         common.RootTransform.localToWorldMatrix.MultiplyPoint3x4(Vector3.zero)
                         );
                 }
-                int jointedPointId = v.GetId();
+                int jointedPointId = jointedPoint.GetId();
                 SlideClampConstraintDataContainer.Remove<RectangleSlideClampConstraintData>(jointedPointId.ToString());
             }
             data = _pair.Value.GetData(_actionConfig.inverse);
