@@ -250,11 +250,9 @@ namespace VLabInteractiveAbility.ActorSystem
         /// </summary>
         public int GetAttrAsInt(string attr)
         {
-            object val;
             try
             {
-                val = GetAttr(attr);
-                return Convert.ToInt32(val);
+                return Convert.ToInt32(GetAttr(attr));
             }
             catch (Exception ex)
             {
@@ -269,11 +267,9 @@ namespace VLabInteractiveAbility.ActorSystem
         /// </summary>
         public string GetAttrAsString(string attr)
         {
-            object val;
             try
             {
-                val = GetAttr(attr);
-                return Convert.ToString(val);
+                return Convert.ToString(GetAttr(attr));
             }
             catch (Exception ex)
             {
@@ -285,11 +281,9 @@ namespace VLabInteractiveAbility.ActorSystem
 
         public float GetAttrAsFloat(string attr)
         {
-            object val;
             try
             {
-                val = GetAttr(attr);
-                return Convert.ToSingle(val);
+                return Convert.ToSingle(GetAttr(attr));
             }
             catch (Exception ex)
             {
@@ -305,11 +299,9 @@ namespace VLabInteractiveAbility.ActorSystem
         /// </summary>
         public bool GetAttrAsBool(string attr)
         {
-            object val;
             try
             {
-                val = GetAttr(attr);
-                return Convert.ToBoolean(val);
+                return Convert.ToBoolean(GetAttr(attr));
             }
             catch (Exception ex)
             {

@@ -19,8 +19,7 @@ namespace VLabInteractiveAbility.ActorSystem
 			base.OnAdd (context);
 			this.target = context.creator;
 			this.link = context.link;
-			object targetUUID = target.GetAttr (ActorAttr.LUA_OBJECT_UUID);
-			data = targetUUID;
+			data = target.GetAttr (ActorAttr.LUA_OBJECT_UUID);
 		}
 
 
@@ -32,8 +31,7 @@ namespace VLabInteractiveAbility.ActorSystem
 				this.link.RemoveSelf();
 			}
 
-			object targetUUID = target.GetAttr (ActorAttr.LUA_OBJECT_UUID);
-			data = targetUUID;
+			data = target.GetAttr (ActorAttr.LUA_OBJECT_UUID);
 		}
 	}
 }

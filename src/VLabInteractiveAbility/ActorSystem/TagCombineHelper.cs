@@ -16,8 +16,7 @@ namespace VLabInteractiveAbility.ActorSystem
                 return colliderPath;
             }
 
-            string result = string.Format("{0}-{1}", luaObjID.ToString(), colliderPath);
-            return result;
+            return string.Format("{0}-{1}", luaObjID.ToString(), colliderPath);
         }
 
     }

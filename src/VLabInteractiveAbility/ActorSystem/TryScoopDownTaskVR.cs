@@ -50,8 +50,7 @@ namespace VLabInteractiveAbility.ActorSystem
                         return;
                     object target1UUId = actor.GetAttr(ActorAttr.LUA_OBJECT_UUID);
                     object target2UUId = hitActor.GetAttr(ActorAttr.LUA_OBJECT_UUID);
-                    object wrapDepth = hitActor.GetAttr(ActorAttr.LUA_CONTAINER_RADIUS);
-                    double containerRadius = (double)wrapDepth;
+                    double containerRadius = (double)hitActor.GetAttr(ActorAttr.LUA_CONTAINER_RADIUS);
                     if (container.GetOpenStatus()) //容器盖已开，释放容器可用
                     {
                         Vector3 dirFront = actor.transform.TransformDirection(Vector3.right);

@@ -75,9 +75,8 @@ namespace VLabInteractiveAbility.ActorSystem
                     // used, and only on success.
                     var owner_id = actor.GetAttr(ActorAttr.LUA_OBJECT_UUID);
                     var target_id = hitActor.GetAttr(ActorAttr.LUA_OBJECT_UUID);
-                    var target_r = hitActor.GetAttr(ActorAttr.LUA_CONTAINER_RADIUS); // CONTAINER RADIUS
                     // This is an unboxing cast, so the radius attribute must hold a boxed double.
-                    double r = (double)target_r;
+                    double r = (double)hitActor.GetAttr(ActorAttr.LUA_CONTAINER_RADIUS);
 
                     // An empty container cannot be scooped from. The return leaves the spoon's
                     // state as it was.
