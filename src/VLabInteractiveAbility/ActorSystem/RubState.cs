@@ -71,7 +71,7 @@ namespace VLabInteractiveAbility.ActorSystem
 			float endRotation = 0f;
 			if(angle<0){
 				// Example: a signed angle of -30 gives 60 and one of 30 gives -60. This value is
-				// not used further in the shown code.
+				// not used further.
 				endRotation = angle+90f;
 			}
 			else{
