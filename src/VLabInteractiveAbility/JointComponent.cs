@@ -46,7 +46,7 @@ namespace VLabInteractiveAbility
         /// Joint, Disjoint and BeDisjoint use it to reach the other entity's component from the id
         /// in an event payload. An entry only exists between a successful Awake and OnDestroy.
         /// </summary>
-        private static readonly Dictionary<string, JointComponent> jointPointComponents = new Dictionary<string, JointComponent>();
+        private static readonly Dictionary<string, JointComponent> jointComponents = new Dictionary<string, JointComponent>();
         void Awake()
         {
             actorComponent = GetComponent<ActorComponent>();
@@ -326,7 +326,7 @@ namespace VLabInteractiveAbility
                     // Dictionary.Add throws on a duplicate id. The catch below then logs it and
                     // destroys this component, so two actors with the same id cannot both be
                     // registered.
-                    jointPointComponents.Add(luaObjId, this);
+                    jointComponents.Add(luaObjId, this);
                 }
                 catch (Exception e)
                 {
@@ -518,9 +518,9 @@ namespace VLabInteractiveAbility
             beJointedPoints.Clear();
             // luaObjId is null when Awake never reached the attribute read, and then there is
             // nothing to remove. An id registered by another actor stays with that actor.
-            if (luaObjId != null && jointPointComponents.TryGetValue(luaObjId, out var registered) && registered == this)
+            if (luaObjId != null && jointComponents.TryGetValue(luaObjId, out var registered) && registered == this)
             {
-                jointPointComponents.Remove(luaObjId);
+                jointComponents.Remove(luaObjId);
             }
         }
         
@@ -656,7 +656,7 @@ namespace VLabInteractiveAbility
 
             JointComponent jointComponent = null;
             // TryGetValue throws on a null id. The JOINT handler catches that and logs it.
-            jointPointComponents.TryGetValue(otherEntityId, out jointComponent);
+            jointComponents.TryGetValue(otherEntityId, out jointComponent);
             if (jointComponent == null)
             {
                 RalvoRo.U3DUtil.LogAppError($"[JointComponent -> JOINT] entityid = {otherEntityId} of JointComponent not found.");
@@ -686,7 +686,7 @@ namespace VLabInteractiveAbility
             }
             
             JointComponent jointComponent = null;
-            jointPointComponents.TryGetValue(otherEntityId, out jointComponent);
+            jointComponents.TryGetValue(otherEntityId, out jointComponent);
             if (jointComponent == null)
             {
                 RalvoRo.U3DUtil.LogAppError($"[JointComponent -> DISJOINT_BY_ENTITY_ID_AND_TAG] entityid = {otherEntityId} of JointComponent not found.");
@@ -747,7 +747,7 @@ namespace VLabInteractiveAbility
             }
             
             JointComponent jointComponent = null;
-            jointPointComponents.TryGetValue(otherEntityId, out jointComponent);
+            jointComponents.TryGetValue(otherEntityId, out jointComponent);
             if (jointComponent == null)
             {
                 RalvoRo.U3DUtil.LogAppError($"[JointComponent -> BE_JOINTED_POINT_DISJOINT_ALL_BY_ENTITYID_AND_TAG] entityid = {otherEntityId} of JointComponent not found.");
@@ -888,12 +888,12 @@ namespace VLabInteractiveAbility
                     // becomes "3-Lid".
                     String otherTagAndObjType = $"{otherObjType}-{otherTag}";
                     var canJointThisPoint = beJointedPoint.FindCanJointThisPoint(otherTagAndObjType);
-                    JointPointConstraint jpc = JointPointConstraintDecodeUtil.ToConstraint(constriant);
+                    JointPointConstraint jointConstraint = JointPointConstraintDecodeUtil.ToConstraint(constriant);
                     // If the string does not decode or the partner is unknown, nothing changes and
                     // no rejoint happens. The loop still stops at the first tag match.
-                    if (jpc != null && canJointThisPoint != null)
+                    if (jointConstraint != null && canJointThisPoint != null)
                     {
-                        canJointThisPoint.JointConstraint = jpc;
+                        canJointThisPoint.JointConstraint = jointConstraint;
                         // Rejoint applies the new constraint to the current joint state.
                         beJointedPoint.Rejoint();
                     }
@@ -911,12 +911,12 @@ namespace VLabInteractiveAbility
                     // Uses the same "{type}-{tag}" partner key as ModifyOverrideJointConstriant.
                     String otherTagAndObjType = $"{otherObjType}-{otherTag}";
                     var canJointThisPoint = beJointedPoint.FindCanJointThisPoint(otherTagAndObjType);
-                    JointPointConstraint jpc = JointPointConstraintDecodeUtil.ToConstraint(constriant);
-                    if (jpc != null && canJointThisPoint != null)
+                    JointPointConstraint clampConstraint = JointPointConstraintDecodeUtil.ToConstraint(constriant);
+                    if (clampConstraint != null && canJointThisPoint != null)
                     {
                         // Only the clamp constraint is replaced; the joint constraint is left as
                         // it is.
-                        canJointThisPoint.ClampConstriant = jpc;
+                        canJointThisPoint.ClampConstriant = clampConstraint;
                         beJointedPoint.Rejoint();
                     }
                     break;
