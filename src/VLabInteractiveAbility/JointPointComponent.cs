@@ -246,12 +246,12 @@ namespace VLabInteractiveAbility
             }
             // Drag callbacks are bound to the move component on this object if present, otherwise
             // to the one on the actor's object; only one of them is hooked.
-            var moveComponentGameObject = SRPerformanceFacade.GetPerformance<ISRMoveComponent>(gameObject);
-            var moveComponentGameObject2 = SRPerformanceFacade.GetPerformance<ISRMoveComponent>(actorComponent.gameObject);
+            var moveComponent = SRPerformanceFacade.GetPerformance<ISRMoveComponent>(gameObject);
+            var actorMoveComponent = SRPerformanceFacade.GetPerformance<ISRMoveComponent>(actorComponent.gameObject);
 
-            if(moveComponentGameObject != null)
+            if(moveComponent != null)
             {
-                moveComponentGameObject.SetCallBack("mastercontrol0", 
+                moveComponent.SetCallBack("mastercontrol0", 
                     (info) =>
                     {
                         if(info.m_strType.Equals("BeginMove"))
@@ -269,9 +269,9 @@ namespace VLabInteractiveAbility
                     }
                     );
             }
-            else if(moveComponentGameObject2 != null)
+            else if(actorMoveComponent != null)
             {
-                moveComponentGameObject2.SetCallBack("mastercontrol0",
+                actorMoveComponent.SetCallBack("mastercontrol0",
                     (info) =>
                     {
                         if (info.m_strType.Equals("BeginMove"))
@@ -616,9 +616,9 @@ namespace VLabInteractiveAbility
                 {
                     continue;
                 }
-                foreach (var _temp in jpc.childs)
+                foreach (var solution in jpc.childs)
                 {
-                    var srio = SREventFacade.eventObjManager.GetEventObjectByGameObject(_temp.BeJointedPointComponent.gameObject);
+                    var srio = SREventFacade.eventObjManager.GetEventObjectByGameObject(solution.BeJointedPointComponent.gameObject);
                     if (add)
                     {
                         foreach (var smc in SRMCTemp)
@@ -633,7 +633,7 @@ namespace VLabInteractiveAbility
                             smc.RemoveClimbIgnoreObject(srio);
                         }
                     }
-                    OtherIgnores2(_temp.BeJointedPointComponent);
+                    OtherIgnores2(solution.BeJointedPointComponent);
                 }
             }
         }
@@ -980,13 +980,13 @@ namespace VLabInteractiveAbility
                 mainCamera = Camera.main;
             }
             var rect = VLabGeneralAbility.Util.BoundsToScreenRect(bounds, mainCamera);
-            var v1 = mainCamera.ScreenToWorldPoint(rect.position - rect.size);
-            var v2 = mainCamera.ScreenToWorldPoint(rect.position + rect.size);
+            var min = mainCamera.ScreenToWorldPoint(rect.position - rect.size);
+            var max = mainCamera.ScreenToWorldPoint(rect.position + rect.size);
 
             Gizmos.color = Color.red;                
             // Red box shows the bounds projected to the screen and back, shifted in depth by this
             // object's z.
-            Gizmos.DrawWireCube((v1 + v2) * 0.5f + transform.position.z * Vector3.forward, v2 - v1 + transform.position.z * Vector3.forward);
+            Gizmos.DrawWireCube((min + max) * 0.5f + transform.position.z * Vector3.forward, max - min + transform.position.z * Vector3.forward);
         }
     }
 }
