@@ -179,13 +179,13 @@ namespace VLabInteractiveAbility
         {
             base.Start();
 
-            ISRMoveComponent isMove = SRPerformanceFacade.GetPerformance<ISRMoveComponent>(this.gameObject);
+            ISRMoveComponent selfMove = SRPerformanceFacade.GetPerformance<ISRMoveComponent>(this.gameObject);
             ISRMoveComponent rootMove = SRPerformanceFacade.GetPerformance<ISRMoveComponent>(ActorComponent.gameObject);
-            if (isMove != null)
+            if (selfMove != null)
             {
                 // Input-system move phases go to the same handlers as pointer drags. The event
                 // data is null, and the handlers must never rely on it.
-                isMove.SetCallBack("mastercontrol0", info =>
+                selfMove.SetCallBack("mastercontrol0", info =>
                 {
                     if (info.m_strType.Equals("BeginMove"))
                     {
@@ -202,7 +202,7 @@ namespace VLabInteractiveAbility
                 });
             }
             // On the root both are one component, hooked once above.
-            if (rootMove != null && rootMove != isMove)
+            if (rootMove != null && rootMove != selfMove)
             {
                 rootMove.SetCallBack("mastercontrol0", info =>
                 {
@@ -239,18 +239,18 @@ namespace VLabInteractiveAbility
 
             // Ghosts are returned to the pool before the manager forgets this point and before the
             // parents are released.
-            foreach (var pipjpc in preJointPointComponents1)
+            foreach (var jpc in preJointPointComponents1)
             {
                 if (beJointedPoint.ShowGhost)
                 {
-                    RecycleGhost(pipjpc);
+                    RecycleGhost(jpc);
                 }
             }
-            foreach (var pipjpc in preJointPointComponents2)
+            foreach (var jpc in preJointPointComponents2)
             {
                 if (beJointedPoint.ShowGhost)
                 {
-                    RecycleGhost(pipjpc);
+                    RecycleGhost(jpc);
                 }
             }
             // beJointedPoint must be set here, or the earlier ShowGhost checks throw.
