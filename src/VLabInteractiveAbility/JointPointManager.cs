@@ -222,12 +222,12 @@ namespace VLabInteractiveAbility
 		{
 			bjpcs.Clear();
 
-			foreach (var hashSet in beJointedPoints)
+			foreach (var keyValue in beJointedPoints)
 			{
-				if (hashSet.Value == null)
+				if (keyValue.Value == null)
 					continue;
 
-				foreach (var bjp in hashSet.Value)
+				foreach (var bjp in keyValue.Value)
 				{
 					if (filter == null)
 					{
