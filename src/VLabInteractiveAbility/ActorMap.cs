@@ -174,15 +174,15 @@ namespace VLabInteractiveAbility
             var arr = new List<ActorPoint>();
             foreach (var hit in hits)
             {
-                var temp = InteractAbilitySystem.GetActorChildByCollider(hit.collider);
-                if (null == temp)
+                var point = InteractAbilitySystem.GetActorChildByCollider(hit.collider);
+                if (null == point)
                 {
                     continue;
                 }
-                if (!idToPoint.ContainsKey(temp.GetId()))
+                if (!idToPoint.ContainsKey(point.GetId()))
                 {
-                    idToPoint[temp.GetId()] = temp;
-                    arr.Add(temp);
+                    idToPoint[point.GetId()] = point;
+                    arr.Add(point);
                 }
             }
             return arr.ToArray();
