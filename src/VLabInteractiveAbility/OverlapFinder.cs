@@ -20,7 +20,7 @@ namespace VLabInteractiveAbility
 
             // Each candidate is given the overlap tag and layer before the query and restored
             // afterwards, so the query matches only those marked with that tag and layer.
-            T t = OverlapExtentions.OverlapFindClosest(bounds, 0,filter, () => {
+            return OverlapExtentions.OverlapFindClosest(bounds, 0,filter, () => {
                 foreach (var ele in beCheckComponents)
                 {
                     ele?.ModifyTagAndLayer(OverlapExtentions.OVERLAP_DEFAULT_TAG, OverlapExtentions.OVERLAP_DEFAULT_LAYER);
@@ -31,9 +31,6 @@ namespace VLabInteractiveAbility
                     ele?.RecoverTagAndLayer();
                 }
             }, OverlapExtentions.OVERLAP_DEFAULT_TAG, OverlapExtentions.OVERLAP_DEFAULT_LAYER);
-
-
-            return t;
         }
 
         /// <summary>
