@@ -837,8 +837,7 @@ namespace VLabInteractiveAbility
             {
                 // Rotation is set relative to the parent's follow transform, so the joined object
                 // turns with that frame instead of taking a world rotation.
-                Quaternion result = followTransform.rotation * (Quaternion)adjustRotation;
-                adjustTrans.rotation = result;
+                adjustTrans.rotation = followTransform.rotation * (Quaternion)adjustRotation;
             }
         }
         /// <summary>
