@@ -32,7 +32,7 @@ namespace VLabInteractiveAbility
 			state.SlideClampTransform = beFollowedTransform;
 			if (canJointThisPoint.AdjustPosition != null)
 			{
-				state.LocalCenter = (UnityEngine.Vector3) canJointThisPoint.AdjustPosition;
+				state.LocalCenter = canJointThisPoint.AdjustPosition;
 			}
 			else
 			{
