@@ -89,15 +89,15 @@ namespace VLabInteractiveAbility
         /// <summary>
         /// 遍历交互点
         /// </summary>
-        /// <param name="filter"></param>
-        public void ForEach(Action<ActorPoint> filter)
+        /// <param name="action"></param>
+        public void ForEach(Action<ActorPoint> action)
         {
             List<ActorPoint> actorPoints = new List<ActorPoint>();
             foreach (var pair in _pointMap)
             {
                 foreach (var actorPoint in pair.Value)
                 {
-                    filter(actorPoint);
+                    action(actorPoint);
                 }
             }
         }
