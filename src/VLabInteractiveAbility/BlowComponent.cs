@@ -23,7 +23,7 @@ namespace VLabInteractiveAbility
         private double _maxDis = 0;
         private double _minVolune = 0.1;
         private int _instanceID;
-        BlowData _obj;
+        BlowData _blowData;
         /// <summary>
         /// Transforms are cached once; Camera.main must exist when this object wakes, and a later
         /// camera swap is not picked up.
@@ -63,7 +63,7 @@ namespace VLabInteractiveAbility
             }
 
             _instanceID = gameObject.GetInstanceID();
-            _obj = new BlowData
+            _blowData = new BlowData
             {
                 id = _instanceID,
                 cb = Fun
@@ -83,11 +83,11 @@ namespace VLabInteractiveAbility
             // drops this object from the queue.
             if (distance <= _maxDis)
             {
-                BlowCtrl.Instance.AddToQueue(_obj);
+                BlowCtrl.Instance.AddToQueue(_blowData);
             }
             else
             {
-                BlowCtrl.Instance.RemoveFromQueue(_obj);
+                BlowCtrl.Instance.RemoveFromQueue(_blowData);
             }
         }
 
@@ -96,7 +96,7 @@ namespace VLabInteractiveAbility
         {
             // Leaving the queue on disable keeps BlowCtrl from calling back into an inactive
             // object.
-            BlowCtrl.Instance.RemoveFromQueue(_obj);
+            BlowCtrl.Instance.RemoveFromQueue(_blowData);
         }
 
         public void Fun()

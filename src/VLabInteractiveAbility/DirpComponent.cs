@@ -98,8 +98,8 @@ namespace VLabInteractiveAbility
             p.size = 0.001f;
             int length = _dirp.particleCount;
             ParticleSystem.Particle[] ps = new ParticleSystem.Particle[length];
-            int state = _dirp.GetParticles(ps);
-            for (int i = 0; i < state; i++)
+            int count = _dirp.GetParticles(ps);
+            for (int i = 0; i < count; i++)
             {
                 if (ps[i].position.y < min.y)
                 {

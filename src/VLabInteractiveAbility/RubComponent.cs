@@ -81,15 +81,15 @@ namespace VLabInteractiveAbility
                     return;
                 }
                 int type = rubctrl.GetContainerType();
-                object tmp = _actorCom.actor.GetAttr(ActorAttr.RUB_TYPE);
-                if (tmp == null)
+                object rubTypeAttr = _actorCom.actor.GetAttr(ActorAttr.RUB_TYPE);
+                if (rubTypeAttr == null)
                 {
                     Debug.LogWarning(string.Format("请配置RUB_TYPE"));
                     return;
                 }
                 // RUB_TYPE is stored as a double and truncated, so for example 2.0 matches
                 // container type 2.
-                int mytype = (int)(double)tmp;
+                int mytype = (int)(double)rubTypeAttr;
                 // A pestle of a different type loses its highlight, so a release does not appear
                 // to target that object.
                 if (type != mytype)
