@@ -11,12 +11,11 @@ namespace VLabInteractiveAbility
 		/// Only the first flag per owner is kept; later calls for the same owner are ignored. An
 		/// empty owner id is skipped, and a null id throws.
 		/// </summary>
-		public void AddStir(InteractStirData stir, string _ownerId)
+		public void AddStir(InteractStirData stir, string ownerId)
 		{
-			if (_ownerId.Equals(""))
+			if (ownerId.Equals(""))
 				return;
 
-			string ownerId = _ownerId;
 			if (!_stirMap.ContainsKey(ownerId))
 			{
 				_stirMap[ownerId] = stir.stir;
@@ -27,10 +26,10 @@ namespace VLabInteractiveAbility
 		/// <summary>
 		/// Unknown owners read as false.
 		/// </summary>
-		public bool GetStirValue(string actorType1)
+		public bool GetStirValue(string ownerId)
 		{
 			bool value;
-			if (_stirMap.TryGetValue(actorType1, out value))
+			if (_stirMap.TryGetValue(ownerId, out value))
 			{
 				return value;
 			}
