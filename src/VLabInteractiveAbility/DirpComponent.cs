@@ -55,8 +55,7 @@ namespace VLabInteractiveAbility
                     return;
                 }
                 // The lowest live particle marks where the contact happened.
-                Vector3 v = GetMinParticle();
-                owner.EmitEvent(ActorEvent.DIRP_HUO_POSITION, v);
+                owner.EmitEvent(ActorEvent.DIRP_HUO_POSITION, GetMinParticle());
                 owner.AddState("DirpHuoState", MyContext);
             }
             else

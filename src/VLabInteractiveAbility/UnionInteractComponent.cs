@@ -271,8 +271,7 @@ namespace VLabInteractiveAbility {
 			List<ActorPoint> actorPoints = new List<ActorPoint>(points);
 			IActor[] acts = _actorCom.actor.GetLinkActors();
 			foreach (var act in acts) {
-				var pTs = act.GetActorChilds<ActorPoint>();
-				actorPoints.AddRange(pTs);
+				actorPoints.AddRange(act.GetActorChilds<ActorPoint>());
 			}
 
 			Context context = new Context();
