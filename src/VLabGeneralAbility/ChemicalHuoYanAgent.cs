@@ -12,9 +12,9 @@ namespace VLabGeneralAbility
     {
         private ChemicalPhenomenonAgent _agent;
         /// <summary>
-        /// Only phenomenon type 3 is handled as fire.
+        /// Only FireEffect phenomena are handled as fire.
         /// </summary>
-        private readonly HashSet<int> _fireType = new HashSet<int> { 3 };
+        private readonly HashSet<int> _fireType = new HashSet<int> { (int)AttachPhenomenonType.FireEffect };
 
         private void Awake()
         {
