@@ -30,7 +30,7 @@ namespace VLabGeneralAbility
         private ASEVLabChemistryContainer.DataEventsFilter _LiquidFilter = null;
         private ASEVLabChemistryContainer.DataEventsFilter _SolutionFilter = null;
         
-        private ChemicalPhenomenonAgent _phenomenon;
+        private ChemicalPhenomenonAgent _phenomenonAgent;
         private ContainerPhenomenonAdapter _phenomenonAdapter;
 
         public CommonEvent<bool> onMouthOpen = new CommonEvent<bool>();
@@ -62,8 +62,8 @@ namespace VLabGeneralAbility
         {
             // The agent is attached to this same object, so phenomena and the container share a
             // lifetime.
-            _phenomenon = ChemicalPhenomenonAgent.GetAgent(gameObject);
-            _phenomenonAdapter = new ContainerPhenomenonAdapter(_phenomenon);
+            _phenomenonAgent = ChemicalPhenomenonAgent.GetAgent(gameObject);
+            _phenomenonAdapter = new ContainerPhenomenonAdapter(_phenomenonAgent);
 
             LiquidVolume comp = transform.GetComponentInChildren<LiquidVolume>(true);
             if (comp != null)
@@ -262,16 +262,16 @@ namespace VLabGeneralAbility
                 return;
             }
 
-            string targetId = GetChemistryContainerId();
-            string targetId2 = target.GetChemistryContainerId();
-            if (string.IsNullOrEmpty(targetId) || string.IsNullOrEmpty(targetId2))
+            string sourceId = GetChemistryContainerId();
+            string targetId = target.GetChemistryContainerId();
+            if (string.IsNullOrEmpty(sourceId) || string.IsNullOrEmpty(targetId))
             {
                 return;
             }
             
             // Moves from this vessel's mouth into the target's mouth; the last argument 2 matches
             // the other liquid calls, while solid transfers pass 1.
-            container.TransDrugByType("Mouth",targetId2, "Mouth", amount,2);
+            container.TransDrugByType("Mouth",targetId, "Mouth", amount,2);
         }
 
         public void TryTransLiquid(float amount)
@@ -307,20 +307,20 @@ namespace VLabGeneralAbility
         /// </summary>
         public void TryTransSolid(Container target, double amount = 10, int type = (int)SolidTransType.Mouth)
         {
-            string targetId = GetChemistryContainerId();
-            string targetId2 = target.GetChemistryContainerId();
-            if (string.IsNullOrEmpty(targetId) || string.IsNullOrEmpty(targetId2))
+            string sourceId = GetChemistryContainerId();
+            string targetId = target.GetChemistryContainerId();
+            if (string.IsNullOrEmpty(sourceId) || string.IsNullOrEmpty(targetId))
             {
                 return;
             }
 
             if (type == (int)SolidTransType.Mouth)
             {
-                GetChemistryContainer()?.TransDrugByType("Mouth",targetId2, "Mouth", amount, 1);
+                GetChemistryContainer()?.TransDrugByType("Mouth",targetId, "Mouth", amount, 1);
             }
             else if (type == (int)SolidTransType.Bottom)
             {
-                GetChemistryContainer()?.TransDrugByType("Mouth",targetId2, "Bottom", amount, 1);
+                GetChemistryContainer()?.TransDrugByType("Mouth",targetId, "Bottom", amount, 1);
             }
         }
 
@@ -399,8 +399,8 @@ namespace VLabGeneralAbility
         public bool TryDropWater(Container form, Container to, float value)
         {
             string targetId = to.GetChemistryContainerId();
-            string targetId2 = form.GetChemistryContainerId();
-            if (string.IsNullOrEmpty(targetId) || string.IsNullOrEmpty(targetId2))
+            string sourceId = form.GetChemistryContainerId();
+            if (string.IsNullOrEmpty(targetId) || string.IsNullOrEmpty(sourceId))
             {
                 return false;
             }
