@@ -336,13 +336,13 @@ namespace VLabGeneralAbility
         {
 
             RaycastHit temp;
-            int sign2 = 0;
-            int n = data.Count - 1, count = 0;
+            int swapped = 0;
+            int n = data.Count - 1, lastSwap = 0;
             //冒泡排序
             for (int i = 0; i < data.Count - 1; i++)
             {
-                count = 0;
-                sign2 = 0;
+                lastSwap = 0;
+                swapped = 0;
                 for (int j = 0; j < n; j++)
                 {
                     float currentPointDis = Vector3.Distance(data[j].point, target);
@@ -352,15 +352,15 @@ namespace VLabGeneralAbility
                         temp = data[j];
                         data[j] = data[j + 1];
                         data[j + 1] = temp;
-                        sign2 = 1;
-                        count = j;
+                        swapped = 1;
+                        lastSwap = j;
                     }
                 }
-                if (sign2 == 0)
+                if (swapped == 0)
                 {
                     return data[data.Count - 1].point;
                 }
-                n = count;
+                n = lastSwap;
             }
             return data[data.Count - 1].point;
         }
