@@ -32,8 +32,8 @@ namespace VLabGeneralAbility
             try
             {
                 string strPath = Application.streamingAssetsPath + "/Config/SolidParticle.json";
-                string strKinkConfig = File.ReadAllText(strPath);
-                JsonData jsonArray = JsonMapper.ToObject(strKinkConfig);
+                string strConfig = File.ReadAllText(strPath);
+                JsonData jsonArray = JsonMapper.ToObject(strConfig);
             
                 // Row 0 is skipped as a header, so the file needs at least one data row after it.
                 if (jsonArray.Count <= 1)
@@ -43,10 +43,10 @@ namespace VLabGeneralAbility
             
                 for (int i = 1; i < jsonArray.Count; ++i) {
             
-                    JsonData jsonKinkRow = jsonArray[i];
+                    JsonData jsonRow = jsonArray[i];
             
-                    int drugId = jsonKinkRow[0].AsInt; // 药品Id
-                    string path = jsonKinkRow[1].AsString;
+                    int drugId = jsonRow[0].AsInt; // 药品Id
+                    string path = jsonRow[1].AsString;
                     
                     // With a repeated drug ID the first path read wins.
                     if (drugPrefabPathMap.ContainsKey(drugId))
