@@ -195,18 +195,18 @@ namespace VLabGeneralAbility.Adsorb
         /// <param name="priorities">容器名与权重</param>
         public bool SetPriority(Dictionary<string, int> priorities) {
             foreach (var item in priorities) {
-                bool needReturn = false;
+                bool listed = false;
                 
                 // A key counts as valid if any single type lists it; the loop stops at the first
                 // match.
                 foreach (var adType in adsorbTypes) {
-                    needReturn = adType.Value.GetParentSetting.Contains(item.Key);
-                    if (needReturn) {
+                    listed = adType.Value.GetParentSetting.Contains(item.Key);
+                    if (listed) {
                         break;
                     }
                 }
                 
-                if (!needReturn) return false;
+                if (!listed) return false;
             }
 
             priorityDic = priorities;
