@@ -88,10 +88,10 @@ namespace VLabGeneralAbility
             object val;
             if (data.Datas.TryGetValue(ArtifactProperty.Volume, out val))
             {
-                double cValue = (double)val;
+                double volume = (double)val;
                 // Volumes of 0.1 or less do not refresh the timer, so a trickle of gas does not
                 // keep the flame alive.
-                if(cValue > 0.1)
+                if(volume > 0.1)
                 {
                     _lastGasTime = Time.realtimeSinceStartup;
                 }
