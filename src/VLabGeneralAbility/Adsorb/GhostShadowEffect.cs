@@ -54,7 +54,7 @@ namespace VLabGeneralAbility.Adsorb
 
             GameObject newMeshPart = new GameObject("GhostShadow") { layer = string.IsNullOrEmpty(_layer) ? LayerMask.NameToLayer("LabObject") : LayerMask.NameToLayer(_layer) };
             var _meshFilter = newMeshPart.AddComponent<MeshFilter>();
-            var _mesh = newMeshPart.AddComponent<MeshRenderer>();
+            var _meshRenderer = newMeshPart.AddComponent<MeshRenderer>();
 
             _meshFilter.mesh = new Mesh();
             _meshFilter.mesh.CombineMeshes(combineMeshList, true);
@@ -64,25 +64,25 @@ namespace VLabGeneralAbility.Adsorb
             switch (matIndex)
             {
                 case 0:
-                    _mesh.material = new Material(AdsorbEffectManager.GetGhostShader);
+                    _meshRenderer.material = new Material(AdsorbEffectManager.GetGhostShader);
                     break;
                 case 1:
-                    _mesh.material = new Material(AdsorbEffectManager.GetDGhostShader);
+                    _meshRenderer.material = new Material(AdsorbEffectManager.GetDGhostShader);
                     break;
                 default:
-                    _mesh.material = new Material(AdsorbEffectManager.GetGhostShader);
+                    _meshRenderer.material = new Material(AdsorbEffectManager.GetGhostShader);
                     break;
             }
 
-            _mesh.material.SetColor("_RimColor", _rimColor);
-            _mesh.material.SetFloat("_Intension", Intension);
+            _meshRenderer.material.SetColor("_RimColor", _rimColor);
+            _meshRenderer.material.SetFloat("_Intension", Intension);
             // The ghost copies this object's transform before parenting, so it lines up with the
             // root.
             newMeshPart.transform.localScale = transform.localScale;
             newMeshPart.transform.position = transform.position;
             newMeshPart.transform.rotation = transform.rotation;
             newMeshPart.transform.SetParent(transform);
-            effectMeshRender = _mesh;
+            effectMeshRender = _meshRenderer;
 
             // 此脚本阻止该物体被高亮，解决添加容器正在预吸附高亮位置变化问题
 
