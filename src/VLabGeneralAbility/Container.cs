@@ -340,8 +340,7 @@ namespace VLabGeneralAbility
             {
                 return 0f;
             }
-            double result = container.GetArtifactMass((Int32)ArtifactType.Drug);
-            return result;
+            return container.GetArtifactMass((Int32)ArtifactType.Drug);
         }
         
         /// <summary>
@@ -355,8 +354,7 @@ namespace VLabGeneralAbility
             {
                 return 0f;
             }
-            double result = container.GetArtifactMass((Int32)ArtifactType.Liquid);
-            return result;
+            return container.GetArtifactMass((Int32)ArtifactType.Liquid);
         }
 
         /// <summary>

@@ -26,8 +26,7 @@ namespace VLabGeneralAbility
         public ContainerPhenomenonAdapter(ChemicalPhenomenonAgent agent)
         {
             _agent = agent;
-            Container container = agent.gameObject.GetComponent<Container>();
-            _container = container;
+            _container = agent.gameObject.GetComponent<Container>();
             // Without a Container no filter is built and nothing is registered, so Dispose then
             // only clears an empty map.
             if (null == _container)
