@@ -137,7 +137,7 @@ namespace VLabGeneralAbility
                 }
                 GameObject _go = _ps.GetGameObject();
                 Container _c = _go.GetComponent<Container>();
-                var issucc = TransToContainer(_c);
+                TransToContainer(_c);
             }
         }
         private void OnExitBullet()
@@ -147,7 +147,7 @@ namespace VLabGeneralAbility
             {
                 GameObject _go = bsp.GetGameObject();
                 Container _c = _go.GetComponent<Container>();
-                var issucc = TransToContainer(_c);
+                TransToContainer(_c);
             }
         }
 
