@@ -224,7 +224,7 @@ namespace VLabGeneralAbility.Adsorb
             // Only a ParentAdsorb is recorded, and never twice.
             if (!(_pa is ParentAdsorb)) return;
             if (!preAdsorbParents.Contains(_pa))
-                preAdsorbParents.Add(_pa as ParentAdsorb);
+                preAdsorbParents.Add(_pa);
         }
 
         void IAdsorbType.SetType(AdsorbObj.AdsorbType _type)

@@ -146,7 +146,7 @@ namespace VLabGeneralAbility.Adsorb
         {
             // There is no duplicate check here, so the same parent could be added twice.
             if (_pa is ParentAdsorb)
-                preAdsorbParents.Add(_pa as ParentAdsorb);
+                preAdsorbParents.Add(_pa);
         }
 
         void IAdsorbType.SetType(AdsorbObj.AdsorbType _type)
