@@ -5,7 +5,7 @@ using UnityEngine;
 namespace VLabGeneralAbility.Adsorb
 {
     /// <summary>
-    /// Surface child. Nothing feeds it a detector yet, so it previews and snaps to nothing; every
+    /// Surface child. Nothing feeds it a detector, so it previews and snaps to nothing; every
     /// call is safe with its lists unset.
     /// </summary>
     public partial class ChildSurface : BaseChild, IAdsorbType

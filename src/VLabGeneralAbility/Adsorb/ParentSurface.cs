@@ -3,8 +3,8 @@ using System.Collections.Generic;
 namespace VLabGeneralAbility.Adsorb
 {
     /// <summary>
-    /// Surface parent placeholder; its init ignores the settings passed in, sets no owner and
-    /// starts with empty lists, so it takes no child.
+    /// Surface parent; its init ignores the settings passed in, sets no owner and starts with
+    /// empty lists, so it takes no child.
     /// </summary>
     public class ParentSurface : BaseParent
     {
