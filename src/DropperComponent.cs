@@ -263,9 +263,9 @@ public class DropperComponent : MonoBehaviour, IPointerDownHandler, IPointerUpHa
         if (eventData.pointerCurrentRaycast.gameObject == null) return;
         if (!eventData.pointerCurrentRaycast.gameObject.name.Equals(this.ClickName)) return;
 
-        // State 3001 after a release on the click part marks the dropper as full, which selects
-        // the hand-refill path.
-        if (_actorCom.actor.HasState(3001))
+        // The dropper state after a release on the click part marks the dropper as full, which
+        // selects the hand-refill path.
+        if (_actorCom.actor.HasState(StateId.DROPPER_STATE))
         {
             isFull = true;
         }
