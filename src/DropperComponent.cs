@@ -412,7 +412,7 @@ public class DropperComponent : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 
                             // Example: own volume 1.2 gives a refill of 3 - 1.2 = 1.8 from the
                             // target.
-                            double dVolume = volume - (double)ownContainer.GetChemistryContainer().GetArtifactVolume();
+                            double dVolume = volume - ownContainer.GetChemistryContainer().GetArtifactVolume();
                             ownContainer.TryDropWater(targetContainer, ownContainer, (float)dVolume);
                         }
                         else if (isFull && tarActor.HasAttr(ActorAttr.DROPPER_WATER_HAND) && (bool)tarActor.GetAttr(ActorAttr.DROPPER_WATER_HAND))
@@ -422,7 +422,7 @@ public class DropperComponent : MonoBehaviour, IPointerDownHandler, IPointerUpHa
                             {
                                 yield return null;
                             }
-                            double dVolume = volume - (double)ownContainer.GetChemistryContainer().GetArtifactVolume();
+                            double dVolume = volume - ownContainer.GetChemistryContainer().GetArtifactVolume();
                             ownContainer.TryDropWater(targetContainer, ownContainer, (float)dVolume);
                         }
 
