@@ -256,9 +256,9 @@ public class DropperComponent : MonoBehaviour, IPointerDownHandler, IPointerUpHa
         isClick = false;
         // isClick is only set when targetObj was non-null at press time; a hand break or a drag
         // end without a target may have cleared it since.
-        DropperedComponent dropper = targetObj != null ? targetObj.GetComponent<DropperedComponent>() : null;
-        if (dropper != null)
-            dropper.ByEndPress();
+        DropperedComponent droppered = targetObj != null ? targetObj.GetComponent<DropperedComponent>() : null;
+        if (droppered != null)
+            droppered.ByEndPress();
         _actorCom.actor.EmitEvent(ActorEvent.DROPPER_END_RELEASE, null);
         if (eventData.pointerCurrentRaycast.gameObject == null) return;
         if (!eventData.pointerCurrentRaycast.gameObject.name.Equals(this.ClickName)) return;
@@ -311,7 +311,7 @@ public class DropperComponent : MonoBehaviour, IPointerDownHandler, IPointerUpHa
         // The same context is reused; select is overwritten after the first AddState, so each
         // state must read it during AddState.
         context.select = targetActor;
-        DropperState task = (DropperState)_actorCom.actor.AddState(StateId.DROPPER_STATE, context);
+        DropperState dropperState = (DropperState)_actorCom.actor.AddState(StateId.DROPPER_STATE, context);
 
         context.select = _actorCom.actor;
         targetActor.AddState(StateId.DROPPERED_STATE, context);
