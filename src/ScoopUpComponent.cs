@@ -18,7 +18,7 @@ public class ScoopUpComponent : MonoBehaviour
 	{
 		this._actorCom = gameObject.GetComponent<ActorComponent>();
 		// May be null during Awake; each handler retries the lookup.
-		SpoonCtrl _SpoonCtrl = _actorCom.actor.GetComponent<SpoonCtrl>();
+		SpoonCtrl spoonCtrl = _actorCom.actor.GetComponent<SpoonCtrl>();
 
 		_actorCom.actor.RegisterEvent(ActorEvent.RESET_SPOON_STATUS, msg => {
 			if (_actorCom.actor.HasState("ScoopUpState"))
@@ -29,41 +29,41 @@ public class ScoopUpComponent : MonoBehaviour
 			{
 				_actorCom.actor.RemoveState("ScoopDownState");
 			}
-			if (null == _SpoonCtrl)
+			if (null == spoonCtrl)
 			{
-				_SpoonCtrl = _actorCom.actor.GetComponent<SpoonCtrl>();
+				spoonCtrl = _actorCom.actor.GetComponent<SpoonCtrl>();
 			}
 			// Reset restores spin range max 10 with value 5; min and step stay as they are.
-			_SpoonCtrl._spinF.Max = 10f;
-			_SpoonCtrl._spinF.Value = 5.0f;
+			spoonCtrl._spinF.Max = 10f;
+			spoonCtrl._spinF.Value = 5.0f;
 		});
 
 		_actorCom.actor.RegisterEvent(ActorEvent.RESET_SPOONUI_STEP, msg => {
-			if (null == _SpoonCtrl)
+			if (null == spoonCtrl)
 			{
-				_SpoonCtrl = _actorCom.actor.GetComponent<SpoonCtrl>();
+				spoonCtrl = _actorCom.actor.GetComponent<SpoonCtrl>();
 			}
 			// The payload must be a boxed double, because unboxing straight to float throws.
 			float step = (float)((double)msg);
-			_SpoonCtrl._spinF.Step = step;
+			spoonCtrl._spinF.Step = step;
 		});
 
 		_actorCom.actor.RegisterEvent(ActorEvent.RESET_SPOONUI_MAX, msg => {
-			if (null == _SpoonCtrl)
+			if (null == spoonCtrl)
 			{
-				_SpoonCtrl = _actorCom.actor.GetComponent<SpoonCtrl>();
+				spoonCtrl = _actorCom.actor.GetComponent<SpoonCtrl>();
 			}
 			float max = (float)((double)msg);
-			_SpoonCtrl._spinF.Max = max;
+			spoonCtrl._spinF.Max = max;
 		});
 
 		_actorCom.actor.RegisterEvent(ActorEvent.RESET_SPOONUI_MIN, msg => {
-			if (null == _SpoonCtrl)
+			if (null == spoonCtrl)
 			{
-				_SpoonCtrl = _actorCom.actor.GetComponent<SpoonCtrl>();
+				spoonCtrl = _actorCom.actor.GetComponent<SpoonCtrl>();
 			}
 			float min = (float)((double)msg);
-			_SpoonCtrl._spinF.Min = min;
+			spoonCtrl._spinF.Min = min;
 		});
 
 		ISRMoveComponent mCom = SRPerformanceFacade.GetPerformance<ISRMoveComponent> (this.gameObject);
