@@ -8,12 +8,12 @@ using VLabGeneralAbility;
 [ActorComponentAttribute]
 class HighlightComponent : MonoBehaviour
 {
-    public void Highlight(bool flag)
+    public void Highlight(bool isOn)
     {
-        Debug.Log("Highlight " + flag);
+        Debug.Log("Highlight " + isOn);
         // Throws if no child has a MeshRenderer; the material access gives a per-object copy.
         MeshRenderer meshRender = GetComponentInChildren<MeshRenderer>();
-        if (flag)
+        if (isOn)
         {
             meshRender.material.color = Color.yellow;
         }
