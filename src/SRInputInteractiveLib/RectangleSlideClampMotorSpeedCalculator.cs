@@ -159,14 +159,14 @@ namespace SRInputInteractiveLib
             // Both axes are resolved independently, so one axis can be clamped while the other
             // escapes. The unused third axis is left free.
             var localPos = deltaToLocal + constraintData.LocalCenter;
-            var deltaToWorldPos = constraintData.SlideClampTransform.TransformPoint(localPos);
+            var worldPos = constraintData.SlideClampTransform.TransformPoint(localPos);
             // One notice is sent even if both axes escape at once.
             bool isEscape = isXEscape || isYEscape;
             if(isEscape)
             {
                 constraintData.NotifyEscape();
             }
-            return deltaToWorldPos - currentPosition;
+            return worldPos - currentPosition;
         }
 
         /// <summary>
