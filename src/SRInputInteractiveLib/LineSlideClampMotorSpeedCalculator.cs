@@ -128,7 +128,7 @@ namespace SRInputInteractiveLib
             Vector3 v = currentPosition + currentOffset;
             // Clamping is done in the clamp transform's local space, so MinLocal and MaxLocal are
             // local units along the joint axis.
-            Vector3 v2 = constraintData.SlideClampTransform.InverseTransformPoint(v);
+            Vector3 localV = constraintData.SlideClampTransform.InverseTransformPoint(v);
             float minLimitValue = constraintData.MinLocal;
             float maxLimitValue = constraintData.MaxLocal;
 
@@ -136,35 +136,35 @@ namespace SRInputInteractiveLib
             // the range -1 to 2.
             if (minLimitValue > maxLimitValue)
             {
-                var t2 = maxLimitValue;
+                var temp = maxLimitValue;
                 maxLimitValue = minLimitValue;
-                minLimitValue = t2;
+                minLimitValue = temp;
             }
 
             bool isEscape = false;
             switch (constraintData.JointAxis)
             {
                 case VLabInteractiveAbility.JointAxis.X:
-                    if (v2.x < minLimitValue)
+                    if (localV.x < minLimitValue)
                     {
                         // Edge 1 is the low end and edge 0 the high end. An unblocked edge leaves
                         // the coordinate unclamped and reports an escape instead.
                         var blocked = constraintData.IsEdgeBlocked(1);
                         if (blocked)
                         {
-                            v2.x = minLimitValue;
+                            localV.x = minLimitValue;
                         }
                         else
                         {
                             isEscape = true;
                         }
                     }
-                    else if (v2.x > maxLimitValue)
+                    else if (localV.x > maxLimitValue)
                     {
                         var blocked = constraintData.IsEdgeBlocked(0);
                         if (blocked)
                         {
-                            v2.x = maxLimitValue;
+                            localV.x = maxLimitValue;
                         }
                         else
                         {
@@ -174,28 +174,28 @@ namespace SRInputInteractiveLib
 
                     // The off-axis coordinates are always snapped to LocalCenter, even during an
                     // escape, so the object stays on the line.
-                    v2.y = constraintData.LocalCenter.y;
-                    v2.z = constraintData.LocalCenter.z;
+                    localV.y = constraintData.LocalCenter.y;
+                    localV.z = constraintData.LocalCenter.z;
                     break;
                 case VLabInteractiveAbility.JointAxis.Y:
-                    if (v2.y < minLimitValue)
+                    if (localV.y < minLimitValue)
                     {
                         var blocked = constraintData.IsEdgeBlocked(1);
                         if (blocked)
                         {
-                            v2.y = minLimitValue;
+                            localV.y = minLimitValue;
                         }
                         else
                         {
                             isEscape = true;
                         }
                     }
-                    else if (v2.y > maxLimitValue)
+                    else if (localV.y > maxLimitValue)
                     {
                         var blocked = constraintData.IsEdgeBlocked(0);
                         if (blocked)
                         {
-                            v2.y = maxLimitValue;
+                            localV.y = maxLimitValue;
                         }
                         else
                         {
@@ -203,32 +203,32 @@ namespace SRInputInteractiveLib
                         }
                     }
 
-                    v2.x = constraintData.LocalCenter.x;
-                    v2.z = constraintData.LocalCenter.z;
+                    localV.x = constraintData.LocalCenter.x;
+                    localV.z = constraintData.LocalCenter.z;
                     break;
                 case VLabInteractiveAbility.JointAxis.Z:
                     // For Z the off-axis snap happens before the range check. The order doesn't
                     // matter, because the check reads only z.
-                    v2.x = constraintData.LocalCenter.x;
-                    v2.y = constraintData.LocalCenter.y;
-                    if (v2.z < minLimitValue)
+                    localV.x = constraintData.LocalCenter.x;
+                    localV.y = constraintData.LocalCenter.y;
+                    if (localV.z < minLimitValue)
                     {
                         var blocked = constraintData.IsEdgeBlocked(1);
                         if (blocked)
                         {
-                            v2.z = minLimitValue;
+                            localV.z = minLimitValue;
                         }
                         else
                         {
                             isEscape = true;
                         }
                     }
-                    else if (v2.z > maxLimitValue)
+                    else if (localV.z > maxLimitValue)
                     {
                         var blocked = constraintData.IsEdgeBlocked(0);
                         if (blocked)
                         {
-                            v2.z = maxLimitValue;
+                            localV.z = maxLimitValue;
                         }
                         else
                         {
@@ -241,7 +241,7 @@ namespace SRInputInteractiveLib
 
             // The position is converted back to world space and returned as a delta from the
             // current position. An unknown axis skips the switch and yields the raw offset.
-            Vector3 newV = constraintData.SlideClampTransform.TransformPoint(v2);
+            Vector3 newV = constraintData.SlideClampTransform.TransformPoint(localV);
             Vector3 deltaV = newV - currentPosition;
             // The escape is reported only after the offset is computed, and it fires on every call
             // that overshoots an open edge.

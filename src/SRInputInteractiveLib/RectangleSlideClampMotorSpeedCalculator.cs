@@ -126,10 +126,10 @@ namespace SRInputInteractiveLib
         private static Vector3 CalculateRealOffset(Vector3 currentPosition, Vector3 currentOffset, RectangleSlideClampConstraintData constraintData)
         {
             var v = currentPosition + currentOffset;
-            var v2 = constraintData.SlideClampTransform.InverseTransformPoint(v);
+            var localV = constraintData.SlideClampTransform.InverseTransformPoint(v);
             // The limits are relative to LocalCenter, so the point is expressed as an offset from
             // the center before clamping.
-            var deltaToLocal = v2 - constraintData.LocalCenter;
+            var deltaToLocal = localV - constraintData.LocalCenter;
 
             bool isXEscape = false;
             bool isYEscape = false;
