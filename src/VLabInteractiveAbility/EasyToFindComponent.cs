@@ -22,13 +22,13 @@ namespace VLabInteractiveAbility
                 // transform.
                 if (collider != null)
                 {
-                    bf = collider.bounds;
+                    axisAlignedBounds = collider.bounds;
                 }
                 else
                 {
-                    bf = Util.CaculateBounds(cachedTrans);
+                    axisAlignedBounds = Util.CaculateBounds(cachedTrans);
                 }
-                return bf;
+                return axisAlignedBounds;
             }
         }
 
@@ -66,7 +66,7 @@ namespace VLabInteractiveAbility
         /// <summary>
         /// 轴对齐的边界。
         /// </summary>
-        protected Bounds bf;
+        protected Bounds axisAlignedBounds;
         /// <summary>
         /// 轴对齐边界在屏幕空间的2D矩形区域。
         /// </summary>

@@ -135,9 +135,9 @@ namespace VLabInteractiveAbility
             get
             {
                 //这个检测范围可以从设定值里获取
-                bf = collider == null ? VLabGeneralAbility.Util.CaculateBounds(cachedTrans) : collider.bounds;
-                bf.size += Vector3.one * jointPoint.RangeExtra;
-                return bf;
+                axisAlignedBounds = collider == null ? VLabGeneralAbility.Util.CaculateBounds(cachedTrans) : collider.bounds;
+                axisAlignedBounds.size += Vector3.one * jointPoint.RangeExtra;
+                return axisAlignedBounds;
             }
         }
 
