@@ -64,7 +64,7 @@ namespace VLabGeneralAbility.Adsorb
 
         protected AdsorbObj own;
 
-        protected AdsorbObj.AdsorbType da = AdsorbObj.AdsorbType.VIEW;
+        protected AdsorbObj.AdsorbType adsorbType = AdsorbObj.AdsorbType.VIEW;
 
         public List<string> GetParentSetting
         {
@@ -165,12 +165,12 @@ namespace VLabGeneralAbility.Adsorb
 
         void IAdsorbType.SetType(AdsorbObj.AdsorbType _type)
         {
-            da = _type;
+            adsorbType = _type;
         }
 
         AdsorbObj.AdsorbType IAdsorbType.GetType()
         {
-            return da;
+            return adsorbType;
         }
 
         bool IAdsorbType.CheckCanAdsorb(AdsorbObj _child)
